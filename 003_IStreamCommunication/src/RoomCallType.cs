@@ -1,0 +1,8 @@
+namespace IStreamCommunication
+{
+    public enum RoomCallType
+    {
+        AudioVideo,
+        Monitor,
+    }
+}

@@ -1,0 +1,8 @@
+namespace VellaLix.Utils.http
+{
+    internal interface Request
+    {
+        byte[] getData();
+        bool hasData();
+    }
+}

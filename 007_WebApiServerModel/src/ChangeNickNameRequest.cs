@@ -1,0 +1,7 @@
+namespace WebApiServer.Model
+{
+    public class ChangeNickNameRequest
+    {
+        public string nickname { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebApiServer.Model
+{
+    public class DeviceStatus
+    {
+        public string name { get; set; }
+        public int mute_status { get; set; }
+        public Device device { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WebApiServer.Model
+{
+    public class RecordCup : Record
+    {
+        public int cupCount { get; set; }
+    }
+}

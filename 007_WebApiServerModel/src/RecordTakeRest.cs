@@ -1,0 +1,7 @@
+namespace WebApiServer.Model
+{
+    public class RecordTakeRest : Record
+    {
+        public int restDuration { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace WebApiServer.Model
+{
+    public class UploadFileRequest
+    {
+    }
+}

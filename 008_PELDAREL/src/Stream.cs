@@ -1,0 +1,9 @@
+using IStreamCommunication;
+
+namespace PELDAREL
+{
+    public class Stream : IStream
+    {
+        public NemoSDK.SDKVideoStreamInfo Info { get; set; }
+    }
+}
