@@ -4,5 +4,9 @@ namespace IStreamCommunication
     {
         AudioVideo,
         Monitor,
+        Video,
+        Callin,
+        BigCall,
+        Auto,
     }
 }

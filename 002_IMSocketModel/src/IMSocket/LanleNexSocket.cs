@@ -11,7 +11,7 @@ namespace IMSocket
 {
     public class LanleNexSocket : TCPInterSocket
     {
-        const string HostAddress = "signal.api.example";
+        static string HostAddress => ServerSetting.Host("signal.api.example");
 
         public bool Connect(InitRequest data)
         {

@@ -121,7 +121,7 @@ namespace WebApiServer
         }
 
         //老师获取学生课程列表
-        public async Task<Response<PageData<Lesson>>> StudentLessons(DateTime date, long institutionId)
+        public async Task<Response<PageData<Lesson>>> StudentLessons(DateTime date, long institutionId = 0)
         {
             try
             {
@@ -152,7 +152,7 @@ namespace WebApiServer
         }
 
         //获取课堂时间表
-        public async Task<Response<PageData<Lesson>>> StudentLessons(DateTime startdate, DateTime enddate, long institutionId)
+        public async Task<Response<PageData<Lesson>>> StudentLessons(DateTime startdate, DateTime enddate, long institutionId = 0)
         {
             try
             {

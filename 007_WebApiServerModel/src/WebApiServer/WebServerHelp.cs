@@ -4,9 +4,9 @@ using WebApiServer.Model;
 
 namespace WebApiServer
 {
-    public class WebServerHelp
+    public static class WebServerHelp
     {
-        public static T WebExceptionToBaseResponse<T>(WebException e) where T : BaseResponse, new()
+        public static T WebExceptionToBaseResponse<T>(this WebException e) where T : BaseResponse, new()
         {
             if (e != null)
             {
@@ -21,7 +21,7 @@ namespace WebApiServer
             return null;
         }
 
-        public static T WebExceptionToFileBaseResponse<T>(WebException e) where T : FileBaseResponse, new()
+        public static T WebExceptionToFileBaseResponse<T>(this WebException e) where T : FileBaseResponse, new()
         {
             if (e != null)
             {

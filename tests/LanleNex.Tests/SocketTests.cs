@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using IMSocket;
+using IMSocket.Model;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace LanleNex.Tests
+{
+    public class SocketTests
+    {
+        static async Task<string> ReadFrame(NetworkStream stream)
+        {
+            var head = new byte[2];
+            await stream.ReadExactlyAsync(head);
+            var body = new byte[head[0] << 8 | head[1]];
+            await stream.ReadExactlyAsync(body);
+            return Encoding.UTF8.GetString(body);
+        }
+
+        static byte[] Frame(string json)
+        {
+            var body = Encoding.UTF8.GetBytes(json);
+            return new[] { (byte)(body.Length >> 8), (byte)body.Length }.Concat(body).ToArray();
+        }
+
+        [Fact]
+        public async Task JoiningARoomSendsInitAndHandUpsOfThatRoomOnlyAreRaised()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 3569);
+            listener.Start();
+            Environment.SetEnvironmentVariable("QUAVODEX_SERVER", "http://127.0.0.1:5080");
+            var socket = new LanleNexSocket();
+            var handUps = new BlockingCollection<HandUpResponse>();
+            socket.HandUpEvent = handUps.Add;
+            try
+            {
+                Assert.True(socket.Connect(new InitRequest { roomid = "R1", playerid = "P1", userid = "7", username = "amy", playerdevice = 1 }));
+                using var peer = await listener.AcceptTcpClientAsync();
+                var stream = peer.GetStream();
+
+                var init = JObject.Parse(await ReadFrame(stream));
+                Assert.Equal("INIT", (string)init["SignalInit"]["event"]);
+                Assert.Equal("R1", (string)init["SignalInit"]["req"]["roomid"]);
+                Assert.Equal("7", (string)init["SignalInit"]["req"]["userid"]);
+                Assert.Equal(1, (int)init["SignalInit"]["req"]["playerdevice"]);
+
+                await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"handup\",\"data\":{\"roomid\":\"R2\",\"playerid\":\"P9\",\"instruct\":10001}}"));
+                await Task.Delay(300);
+                await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"HANDUP\",\"data\":{\"roomid\":\"R1\",\"playerid\":\"P2\",\"instruct\":10001}}"));
+
+                Assert.True(handUps.TryTake(out var handUp, TimeSpan.FromSeconds(5)));
+                Assert.Equal(("R1", "P2", 10001), (handUp.roomid, handUp.playerid, handUp.instruct));
+                Assert.False(handUps.TryTake(out _, TimeSpan.FromMilliseconds(300)));
+            }
+            finally
+            {
+                socket.Dispose();
+                listener.Stop();
+                Environment.SetEnvironmentVariable("QUAVODEX_SERVER", null);
+            }
+        }
+    }
+}
