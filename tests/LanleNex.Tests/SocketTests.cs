@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -30,14 +31,16 @@ namespace LanleNex.Tests
         }
 
         [Fact]
-        public async Task JoiningARoomSendsInitAndHandUpsOfThatRoomOnlyAreRaised()
+        public async Task JoiningARoomSendsInitAndOnlyThatRoomsSignalsAreRaised()
         {
             var listener = new TcpListener(IPAddress.Loopback, 3569);
             listener.Start();
             Environment.SetEnvironmentVariable("QUAVODEX_SERVER", "http://127.0.0.1:5080");
             var socket = new LanleNexSocket();
             var handUps = new BlockingCollection<HandUpResponse>();
+            var plays = new BlockingCollection<List<InitResponse>>();
             socket.HandUpEvent = handUps.Add;
+            socket.PlaysEvent = plays.Add;
             try
             {
                 Assert.True(socket.Connect(new InitRequest { roomid = "R1", playerid = "P1", userid = "7", username = "amy", playerdevice = 1 }));
@@ -57,6 +60,10 @@ namespace LanleNex.Tests
                 Assert.True(handUps.TryTake(out var handUp, TimeSpan.FromSeconds(5)));
                 Assert.Equal(("R1", "P2", 10001), (handUp.roomid, handUp.playerid, handUp.instruct));
                 Assert.False(handUps.TryTake(out _, TimeSpan.FromMilliseconds(300)));
+
+                await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"PLAYS\",\"data\":[{\"RoomId\":\"R1\",\"PlayId\":\"P1\",\"UserName\":\"amy\"},{\"RoomId\":\"R2\",\"PlayId\":\"P9\"}]}"));
+                Assert.True(plays.TryTake(out var players, TimeSpan.FromSeconds(5)));
+                Assert.Equal("amy", Assert.Single(players).UserName);
             }
             finally
             {
