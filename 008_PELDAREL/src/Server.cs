@@ -4,6 +4,7 @@ using System.Net.NetworkInformation;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using IStreamCommunication;
 using IStreamCommunication.ScreenCapture;
 using NemoSDK;
 using System.Windows;
@@ -57,7 +58,7 @@ namespace PELDAREL
                 maxSendVideoResolution = SDKMaxVideoResolution.SDK_MAX_VIDEO_1080P,
                 maxRecvVideoResolution = SDKMaxVideoResolution.SDK_MAX_VIDEO_1080P,
                 maxVideoFrameRate = SDKMaxVideoFrameRate.SDK_MAX_VIDEO_FRAME_RATE_60P,
-                loginServer = ServerAddress
+                loginServer = ServerSetting.Rebase("https://" + ServerAddress)
             };
             SDK.SetConfig(config);
         }
@@ -727,7 +728,7 @@ namespace PELDAREL
         {
             if (state == SDKShareState.SHARING)
             {
-                if (SelectedScreen.Type == ScreenType.Region)
+                if (SelectedScreen.Type == ScreenType.Regional)
                 {
                     LogUtility.Info($"小鱼开始采集区域：{ SelectedScreen.Title}");
                     SDK.EnableRegionalCapture(true);
@@ -1121,7 +1122,7 @@ namespace PELDAREL
         }
         public override void StartCapture(Screen screen, bool withSpeaker)
         {
-            if (SDK == null || (screen.Type != ScreenType.Screen && screen.Type != ScreenType.Region))
+            if (SDK == null || (screen.Type != ScreenType.Screen && screen.Type != ScreenType.Regional))
                 return;
             SelectedScreen = screen;
             SDK.StartContentSharing(withSpeaker, true);

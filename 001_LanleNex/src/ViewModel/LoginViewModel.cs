@@ -5,12 +5,6 @@ using System.Windows.Threading;
 using LanleNex.ViewModel.Login;
 using Theme;
 using Stylet;
-using XY.Adapters.Outside;
-using XY.ViewModels;
-using XY.WpfControls.IconI;
-using XY.WpfControls.ListBoxI;
-using XY.WpfControls.TabControlI;
-using XY.WpfControls.Window;
 
 namespace LanleNex.ViewModel
 {

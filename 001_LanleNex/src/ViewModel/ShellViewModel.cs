@@ -13,7 +13,6 @@ using LanleNex.ViewModel.Class;
 using Stylet;
 using StyletIoC;
 using System;
-using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows;
 

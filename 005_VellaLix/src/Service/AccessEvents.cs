@@ -12,7 +12,6 @@ using System.Reactive;
 
 using log4net;
 
-using VellaLix.Config;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service.WebSocket;
@@ -365,7 +364,7 @@ namespace VellaLix.Service
     {
         private readonly IAccessMgrCallbacks observer;
 
-        public AccessEventConverter(IGalvelioServiceObserver observer)
+        public AccessEventConverter(INemoServiceObserver observer)
         {
             this.observer = observer;
         }

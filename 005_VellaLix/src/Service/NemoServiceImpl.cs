@@ -1203,7 +1203,7 @@ namespace VellaLix.Service
 
         public void restNemoRoomlogin(string sn, string model, LoginEPResponse lastLoginResp)
         {
-            mRestAPI.NemoRoomlogin(sn, model, lastLoginResp);
+            mRestAPI.GalvelioRoomlogin(sn, model, lastLoginResp);
             mLogMgr.mDeviceType = model;
         }
 
@@ -1219,7 +1219,7 @@ namespace VellaLix.Service
 
         public void restNemoRoomTouchlogin(string machineCode, string model, LoginEPResponse lastLoginResp)
         {
-            mRestAPI.NemoRoomTouchlogin(machineCode, lastLoginResp);
+            mRestAPI.GalvelioRoomTouchlogin(machineCode, lastLoginResp);
             mLogMgr.mDeviceType = model;
         }
 
@@ -1229,7 +1229,7 @@ namespace VellaLix.Service
         }
 
         public void restNemoRoomTouchLicenseActive(string machineCode, string activationCode) {
-            mRestAPI.NemoRoomTouchLicenseActive(machineCode, activationCode);
+            mRestAPI.GalvelioRoomTouchLicenseActive(machineCode, activationCode);
         }
 
         public void restNemoRoomlogout(string sn)
@@ -1254,7 +1254,7 @@ namespace VellaLix.Service
 
         public void restNemoRoomReset()
         {
-            mRestAPI.NemoRoomReset();
+            mRestAPI.GalvelioRoomReset();
         }
 
         public void restGetShareCodeInfo(string num)
@@ -2162,7 +2162,7 @@ namespace VellaLix.Service
 
         public string restGetNemoRoomLiveUrl()
         {
-            return mRestAPI.getNemoRoomLiveUrl();
+            return mRestAPI.getGalvelioRoomLiveUrl();
         }
 
         public string restGetSitPathUrl()

@@ -1,7 +1,5 @@
 using LanleNex.Configuration.Language;
-using LanleNex.Model.BaseBean.Beans;
 using LanleNex.ViewModel;
-using LanleNex.ViewModel.Moudles.ClassModule;
 using IStreamCommunication;
 using Stylet;
 using System;

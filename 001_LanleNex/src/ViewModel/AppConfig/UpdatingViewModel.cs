@@ -387,7 +387,7 @@ namespace LanleNex.ViewModel.AppConfig
             {
                 using (WebClient client = new WebClient())
                 {
-                    string content = await client.DownloadStringTaskAsync("https://updates.example/apps/release/win/QuavoDex.xml");
+                    string content = await client.DownloadStringTaskAsync(ServerSetting.Rebase("https://updates.example/apps/release/win/QuavoDex.xml"));
                     if (string.IsNullOrEmpty(content))
                     {
                         return;

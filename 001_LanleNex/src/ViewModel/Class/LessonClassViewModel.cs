@@ -375,7 +375,7 @@ namespace LanleNex.ViewModel.Class
                     instruct = IsHandUp ? 10001 : 10002,//10001 开启举手    10002 关闭举手
                 };
                 socket.HandUp(handUpRequest);
-                BaseResponse baseResponse = null;
+                WebApiServer.Model.BaseResponse baseResponse = null;
                 if (IsHandUp)
                 {
                     baseResponse = await LearnServer.Server.InsertRaiseHandRecord(new RaiseHandRecordInsterRequest

@@ -3,7 +3,6 @@ using LanleNex.Configuration.Language;
 using LanleNex.Controls;
 using LanleNex.View.Class;
 using CommonUtility;
-using CommonUtility.KeyboardMouse;
 using IMSocket;
 using IMSocket.Model;
 using IStreamCommunication;
@@ -928,7 +927,7 @@ namespace LanleNex.ViewModel.Class
                 request.instruct = IsHandUp ? 10001 : 10002;
                 socket.HandUp(request);
 
-                BaseResponse response;
+                WebApiServer.Model.BaseResponse response;
                 if (IsHandUp)
                 {
                     response = await WebApiServer.LearnServer.Server.InsertRaiseHandRecord(new RaiseHandRecordInsterRequest()

@@ -1,9 +1,7 @@
 using LanleNex.Configuration.Language;
 using LanleNex.Controls;
-using LanleNex.Service;
 using LanleNex.ViewModel.AppConfig;
 using LanleNex.ViewModel.Login;
-using LanleNex.ViewModel.Mine.Files;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,4 @@
 using LanleNex.Controls;
-using LanleNex.Tools;
-using LanleNex.Tools.Pulistics;
 using Stylet;
 using System.Collections.Generic;
 using System.Windows;

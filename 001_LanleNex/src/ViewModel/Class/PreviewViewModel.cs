@@ -1,5 +1,4 @@
 using LanleNex.Controls;
-using LanleNex.Tools.Pulistics;
 using LanleNex.View.Class;
 using CommonUtility;
 using System;

@@ -6,7 +6,7 @@
 using Stylet;
 using System;
 using System.Text.RegularExpressions;
-using WebApiServer.LoginServer;
+using static WebApiServer.LoginServer;
 using LanleNex.Configuration.Language;
 
 namespace LanleNex.ViewModel.Login

@@ -14,7 +14,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using WebApiServer.Model;
-using WebApiServer.LoginServer;
+using static WebApiServer.LoginServer;
 using LanleNex.Configuration.Language;
 using Stylet;
 

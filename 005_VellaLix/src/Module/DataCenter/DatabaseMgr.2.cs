@@ -6,7 +6,6 @@ using System.IO;
 using System.Reflection;
 using ADODB;
 using ADOX;
-using VellaLix.Service.Observers;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
 using log4net;
@@ -676,11 +675,11 @@ namespace VellaLix.Module.DataCenter
             return false;
         }
 
-        private void clearGalvelioRoomConfig_priv(bool clearCallRecord)
+        private void clearNemoRoomConfig_priv(bool clearCallRecord)
         {
             try
             {
-                string tableName = galvelioRoomConfigTableName;
+                string tableName = nemoRoomConfigTableName;
                 string strsql = "delete * from " + tableName;
                 OleDbCommand myOleDbCommand = new OleDbCommand(strsql, GetOleDbConnection());
                 int nRetVal = myOleDbCommand.ExecuteNonQuery();
@@ -698,19 +697,19 @@ namespace VellaLix.Module.DataCenter
                 log.Error("clear GalvelioRoomConfig exception: " + e);
             }
         }
-        public void updateGalvelioRoomConfig(DBGalvelioRoomConfig config, bool waitDone = false)
+        public void updateNemoRoomConfig(DBNemoRoomConfig config, bool waitDone = false)
         {
             if(waitDone)
             {
                 mHandler.sendAction(() =>
                 {
-                    updateGalvelioRoomConfig_priv(config, true);
+                    updateNemoRoomConfig_priv(config, true);
                 });    
             }
             else
             {
                 mHandler.postAction(() =>{
-                    updateGalvelioRoomConfig_priv(config, true);
+                    updateNemoRoomConfig_priv(config, true);
                 });
             }
         }

@@ -1,5 +1,4 @@
 using VellaLix.Service;
-using VellaLix.TrackCenter_WinX.Data;
 using VellaLix.Utils.Common;
 using log4net;
 using VellaLix.Service.Types;

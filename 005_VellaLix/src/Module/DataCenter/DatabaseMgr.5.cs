@@ -17,7 +17,6 @@ using log4net;
 
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Mmap;
 
 namespace VellaLix.Module.DataCenter
 {

@@ -7,7 +7,6 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
-using VellaLix.Module.DataCenter.SQLite;
 using VellaLix.Service.RestAPI.Contact;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;

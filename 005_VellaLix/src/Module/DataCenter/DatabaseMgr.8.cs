@@ -12,8 +12,6 @@ using ADODB;
 using VellaLix.Service;
 using log4net;
 using VellaLix.Service.RestAPI.Contact;
-using VellaLix.Service.RestAPI.Conference;
-using VellaLix.Service.RestAPI.Security;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
 

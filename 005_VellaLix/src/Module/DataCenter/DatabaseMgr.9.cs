@@ -20,7 +20,7 @@ namespace VellaLix.Module.DataCenter
         /// </summary>
         static string versionTableName = "version";
 
-        static string galvelioRoomConfigTableName = "galvelioRoomConfig";
+        static string nemoRoomConfigTableName = "galvelioRoomConfig";
         static string customerConfigTableName = "customerConfig";
         static string cameraPresetTableName = "cameraPreset";
         static string cameraSettingTableName = "cameraSetting";

@@ -6,8 +6,6 @@ namespace VellaLix.Module.DataCenter
     using VellaLix.Service.Types;
     using VellaLix.Service.RestAPI.Contact;
     using VellaLix.Service.RestAPI;
-    using VellaLix.Utility.Log;
-    using Service.QRlogin;
 
 
     internal class FakeDatabase : IDatabaseMgr

@@ -151,7 +151,7 @@ namespace VellaLix.Module.RestAPI
         public void GetGalvelioRoomDeviceInfo(String id)
         {
             log.Info("<--GetGalvelioRoomDeviceInfo-->");
-            Uri restUri = mUris.GetGalvelioRoomDeviceInfo(id);
+            Uri restUri = mUris.GetNemoRoomDeviceInfo(id);
             HttpRequest httpGet = new HttpGet(restUri);
             HttpConnector.postExecute(httpGet,
                        httpResponse =>
@@ -365,7 +365,7 @@ namespace VellaLix.Module.RestAPI
 
         public string getGalvelioRoomLiveUrl()
         {
-            return mUris.getGalvelioRoomLiveUrl();
+            return mUris.getNemoRoomLiveUrl();
         }
         public string getSitPathUrl()
         {
@@ -598,7 +598,7 @@ namespace VellaLix.Module.RestAPI
         public void getGalvelioRoomServerConfig()
         {
             log.Info("<--get server config-->");
-            Uri getconfig = mUris.getGalvelioRoomConfig();
+            Uri getconfig = mUris.getNemoRoomConfig();
             HttpRequest getData = new HttpGet(getconfig);
 
             HttpConnector.postExecute(getData, handleServerConfigResponse, 3);
@@ -631,8 +631,8 @@ namespace VellaLix.Module.RestAPI
                     html5.meetingControlUrl = mUris.getMeetingControlUrl();
                     html5.participantControlUrl = mUris.getParticipantControlUrl();
                     html5.shareCenterUrl = mUris.getShareCenterUrl();
-                    html5.liveListUrl = mUris.getGalvelioLiveListUrl();
-                    html5.liveInfoUrl = mUris.getGalvelioLiveInfoUrl();
+                    html5.liveListUrl = mUris.getNemoLiveListUrl();
+                    html5.liveInfoUrl = mUris.getNemoLiveInfoUrl();
                     html5.liveHostUrl = mUris.getHostLiveUrl();
                     html5.pcScheduledMeetingUrl = mUris.getScheduledMeetingUrl();
                     html5.pcEditScheduledMeetingUrl = mUris.getEditScheduledMeetingUrl();

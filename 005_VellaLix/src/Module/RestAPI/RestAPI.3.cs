@@ -5,12 +5,8 @@ using VellaLix.Utils.http;
 using VellaLix.Utils.Common;
 using VellaLix.Utils;
 using System.Web;
-using VellaLix.Module.RestAPI.NemoPath;
 using VellaLix.Module.DataCenter;
-using VellaLix.Info;
-using VellaLix.Log;
 using VellaLix.Service.Types;
-using VellaLix.Module.Config;
 using Newtonsoft.Json.Linq;
 
 namespace VellaLix.Module.RestAPI
@@ -80,7 +76,7 @@ namespace VellaLix.Module.RestAPI
 
             if(mUris.isRalvozoNetTest)
             {
-                HttpConnector.sendExecuteOnSecondThread(httpget, handleConnectTestResponse);
+                HttpConnector.sendExecuteOnSecondThread(httpget, handleConnectTestResponse, 3);
             }
             else
             {
@@ -560,7 +556,7 @@ namespace VellaLix.Module.RestAPI
         public void getLatestVersion(string platform)
         {
             log.Info("<--get lastest version-->");
-            Uri uri = mUris.getVersion(platform, mNemoRoomSn);
+            Uri uri = mUris.getVersion(platform, mGalvelioRoomSn);
             HttpGet httpget = new HttpGet(uri);
             HttpConnector.postExecute(httpget, handleSWVersionResponse);
         }

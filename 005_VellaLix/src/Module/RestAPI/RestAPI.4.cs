@@ -3,23 +3,18 @@ using System.Text;
 using VellaLix.Utils;
 using VellaLix.Utils.http;
 using VellaLix.Utils.Common;
-using VellaLix.Core.System.Intf;
 using WinXYSDK;
 using Newtonsoft.Json.Linq;
 
 using log4net;
 using System.Runtime.Serialization.Json;
-using UdpSocket;
 
 using System.Device.Location;
-using VellaLix.Service.Constants;
 using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Service;
 using System.Linq;
 using System.Reactive.Linq;
 using VellaLix.Service.Types;
-using VellaLix.Core.Bruce;
-using VellaLix.Service.Monitor.Rx;
 using Newtonsoft.Json;
 
 namespace VellaLix.Module.RestAPI
@@ -150,7 +145,7 @@ namespace VellaLix.Module.RestAPI
             IObservable<RxHttpResult> obs;
             if (mUris.IsNeedQueryZoneDomain())
             {
-                var param = CreateZoneDomainParam(DeviceType: WinDeviceType.PC_CLIENT, user: cellPhone);
+                var param = CreateZoneDomainParam(type: WinDeviceType.PC_CLIENT, account: cellPhone);
                 obs = GetZoneDomainObs(param) // 1.查询区域域名
                     .SelectMany(result => // 2.利用响应结果进一步查询
                     {
@@ -340,7 +335,7 @@ namespace VellaLix.Module.RestAPI
                                 displayName = displayName
                             };
 
-                            RegisterProfile profile = new RegisterProfile
+                            VellaLix.Module.RestAPI.RegisterProfile profile = new VellaLix.Module.RestAPI.RegisterProfile
                             {
                                 pubKey = result.Data.pubKey,
                                 encryptPassword = PasswordProtection.GetEncryptPwd(password, result.Data.pubKey),

@@ -9,19 +9,7 @@
  * GetLoginQRInfo to have stored a token before QRlogin builds its request. Automatic scan login
  * goes through a token refresh and a second check when the server answers invalid_token.
  */
-using VellaLix.Service.Account;
-using VellaLix.Service.RestAPI.Account;
-using VellaLix.Service.RestAPI.BaseInfo;
 using VellaLix.Service.RestAPI.Contact;
-using VellaLix.Service.RestAPI.ContactZip;
-using VellaLix.Service.RestAPI.Enterprise;
-using VellaLix.Service.RestAPI.History;
-using VellaLix.Service.RestAPI.INI;
-using VellaLix.Service.RestAPI.Login;
-using VellaLix.Service.RestAPI.LoginOut;
-using VellaLix.Service.RestAPI.Server;
-using VellaLix.Service.RestAPI.ShareCode;
-using VellaLix.Service.RestAPI.VodConfig;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
 using VellaLix.Utils.http;

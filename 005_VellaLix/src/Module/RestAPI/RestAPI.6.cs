@@ -13,20 +13,11 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using VellaLix.Module.RestAPI.Minutes.MinutesClasses;
-using VellaLix.Log;
-using VellaLix.Model;
-using VellaLix.Module.RestAPI.Checkin;
-using VellaLix.Module.RestAPI.MeetingEvents;
-using VellaLix.Module.RestAPI.onega;
-using VellaLix.Module.RestAPI.PlayCall;
 using VellaLix.Service;
 using VellaLix.Service.Types;
-using VellaLix.Service.Types.MeetingRecord;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using VellaLix.Utils.http;
-using VellaLix.Utils.preference;
 
 namespace VellaLix.Module.RestAPI
 {

@@ -5,23 +5,13 @@ using System.Text;
 using System.Windows;
 using log4net;
 using Newtonsoft.Json;
-using VellaLix.Module.RestAPI.Entity;
 using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using VellaLix.Utils.http;
 using VellaLix.Service;
 using VellaLix.Service.Types;
-using VellaLix.Module.Login;
-using VellaLix.Module.ET;
 using System.Reactive.Linq;
-using BadgeCheckStatusNamespace;
-using VellaLix.Service.RestAPI.Entity;
-using EsportsManagerNamespace;
-using VellaLix.Module.EsportsManager.Entity;
-using VellaLix.Module.LiveManager;
-using VellaLix.Module.LiveManager.Entity;
-using VellaLix.Service.LiveManager.Entity;
 
 namespace VellaLix.Module.RestAPI
 {

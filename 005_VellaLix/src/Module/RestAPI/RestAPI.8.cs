@@ -1,38 +1,20 @@
 using System;
-using VellaLix.Service.Network;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using VellaLix.Utils.http;
 using VellaLix.Service.Types;
-using VellaLix.Service.NetworkMonitor;
 using System.Collections.Generic;
-using VellaLix.Module.PhoneMgr;
-using VellaLix.Common;
 using VellaLix.Service.RestAPI;
 using VellaLix.Service.RestAPI.Rx;
 using System.Text;
 using WinXYSDK;
 using System.Security.Cryptography;
-using VellaLix.Utils.Common.Crypto;
-using PCC;
 using VellaLix.Module.DataCenter;
-using VellaLix.Common.DataCenter.DataCenter.Common;
-using PccDialog;
 namespace VellaLix.Module.RestAPI
 {
     public partial class RestAPI
     {
-        public RestUris mUris;
-        private Provision mProvision;
-        
-        public LoginResponse loginData;
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger("RestAPI");
-
-        private IRestAPICallBacks mCallbacks;
-        private IDatabaseMgr mDbMgr;
-        private UserProfile mUserProfile;
-        private CPUSpec mCpuSpec;
-        private LoginRequest loginRequest;
         
         private void GetZoneDomain(System.Action action, Dictionary<string, object> paramMap = null)
         {

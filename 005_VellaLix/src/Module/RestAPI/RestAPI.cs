@@ -4,18 +4,14 @@ using System.Linq;
 using System.Text;
 using VellaLix.Utils.http;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Task;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using VellaLix.Service.Groups;
-using VellaLix.Service.Restful;
 using VellaLix.Service.Types;
 
 using log4net;
 
 using VellaLix.Utils;
-using VellaLix.Service.Conference;
 using VellaLix.Module.DataCenter;
 
 using System.Management;
@@ -552,7 +548,7 @@ namespace VellaLix.Module.RestAPI
                     if (response != null)
                     {
                         loginResponse = response != null ? response.data : null;
-                        loginResponse.indentity = mUris.isLanxinLogin ? "" : loginRequest.account;
+                        loginResponse.indentity = mUris.isRalvozoLogin ? "" : loginRequest.account;
 
                         handleLoginSuccessResponse(loginResponse, restResponseStatus);
                     }
@@ -576,7 +572,7 @@ namespace VellaLix.Module.RestAPI
             {
                 LoginResponse loginResponse = result.Data;
                 log.Info("---login--- response:" + LogUtil.Base64Log(JsonUtil.toJson(loginResponse)));
-                loginResponse.indentity = mUris.isLanxinLogin ? "" : loginRequest?.account;
+                loginResponse.indentity = mUris.isRalvozoLogin ? "" : loginRequest?.account;
                 HttpRequest.TOKEN = loginResponse?.token;
                 handleLoginSuccessResponse(loginResponse, result.Code);
                 this.mCallbacks.onRefreshTokenResult(HttpRequest.TOKEN, RestAPIResults.NoError);
@@ -608,7 +604,7 @@ namespace VellaLix.Module.RestAPI
                     var buf = Encoding.UTF8.GetString(httpResponse.Data);
                     log.Info("---login--- response:" + LogUtil.Base64Log(buf));
                     response = (LoginResponse)JsonUtil.toObject(buf, typeof(LoginResponse));
-                    response.indentity = mUris.isLanxinLogin ? "" : loginRequest?.account;
+                    response.indentity = mUris.isRalvozoLogin ? "" : loginRequest?.account;
                     HttpRequest.TOKEN = response.token;
                     handleLoginSuccessResponse(response, restResponseStatus);
                     this.mCallbacks.onRefreshTokenResult(HttpRequest.TOKEN, RestAPIResults.NoError);
@@ -771,7 +767,7 @@ namespace VellaLix.Module.RestAPI
         private QrCodeLoginRequest qrLoginRequest = null;
         private LXLoginRequest lxLoginRequest = null;
         private ScanLoginTickets tickets = null;
-        private CallInfoType GalvelioCallType = CallInfoType.NORMAL;
+        private CallInfoType NemoCallType = CallInfoType.NORMAL;
         #endregion
 
         #region +++++++++++++++++++++++ Phone Login ++++++++++++++++++++++++++

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.Windows;
-using VellaLix.Utils.Lib;
 
 namespace VellaLix.Module.WebSocket
 {

@@ -1,9 +1,7 @@
 using System;
 using WebSocketSharp;
 using VellaLix.Service.Types;
-using VellaLix.Interface;
 using VellaLix.Utils;
-using VellaLix.Utils.Lib;
 using VellaLix.Utils.Common;
 using System.Text;
 using log4net;

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 using System.Windows;
-using VellaLix.Utils.Lib;
 
 namespace VellaLix.Module.WebSocket
 {

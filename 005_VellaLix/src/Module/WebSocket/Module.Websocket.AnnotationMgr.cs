@@ -1,8 +1,6 @@
 using System;
 using WebSocketSharp;
 using VellaLix.Service.Types;
-using VellaLix.Interface;
-using VellaLix.Utils.Lib;
 using VellaLix.Utils.Common;
 using log4net;
 using VellaLix.Module.RestAPI;

@@ -1,7 +1,6 @@
 using System;
 using WebSocketSharp;
 using VellaLix.Service.Types;
-using VellaLix.Utils.Lib;
 
 namespace VellaLix.Module.WebSocket
 {

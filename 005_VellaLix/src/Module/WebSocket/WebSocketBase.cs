@@ -41,7 +41,7 @@ namespace VellaLix.Module.WebSocket
         private WebSocketSharp.WebSocket webSocket = null;
         private EventHandler<MessageEventArgs> mMessageReceivedVH = null;
         private EventHandler<MessageEventArgs> mDataReceivedVH = null;
-        private EventHandler<OpenEventArgs> mOpenVH = null;
+        private EventHandler mOpenVH = null;
         private EventHandler<ErrorEventArgs> mErrorVH = null;
         private EventHandler<CloseEventArgs> mCloseVH = null;
 
@@ -66,7 +66,7 @@ namespace VellaLix.Module.WebSocket
             }
             mReconnectionAction = new Action(wsConnect);
             NetworkChange.NetworkAddressChanged += new NetworkAddressChangedEventHandler(onNetworkAddressChanged);
-            mOpenVH = new EventHandler<OpenEventArgs>(onWebSocketOpened);
+            mOpenVH = (s, e) => onWebSocketOpened(s, new OpenEventArgs(webSocket?.Url));
             mErrorVH = new EventHandler<ErrorEventArgs>(onWebSocketError);
             mCloseVH = new EventHandler<CloseEventArgs>(onWebSocketClosed);
             mDataReceivedVH = new EventHandler<MessageEventArgs>(onWebSocketDataReceived);
@@ -539,7 +539,7 @@ namespace VellaLix.Module.WebSocket
                 switch (code)
                 {
                     case WSError.E_NOERROR:
-                    case WSError.E_NORMAL:
+                    case WSError.E_INIT:
                         mNeedWSRecovery = false;
                         break;
                     default:

@@ -45,7 +45,7 @@ namespace VellaLix.Service.WebSocket
             {
                 Delegate action = mNotificationActions[key];
                 Type t = action.Method.GetParameters()[0].ParameterType;
-                object objMsg = jMsg.GetValue("value").ToString().toObject(t);
+                object objMsg = JsonUtil.toObject(jMsg.GetValue("value").ToString(), t);
                 if (objMsg == null)
                 {
                     Log.Info("json convert object error");

@@ -27,7 +27,7 @@ namespace VellaLix.Service.RestAPI.Rx
         public IObservable<RxHttpResult<string>> GetZoneDomain(Dictionary<string, object> paramMap)
         {
             Uri url = uris.GetZoneDomainUrl(
-                paramMap.ContainsKey("Type")?(WinDeviceType)paramMap["Type"]:WinDeviceType.NEMO_SDK_DEV_TYPE_DESK,
+                paramMap.ContainsKey("Type")?(WinDeviceType)paramMap["Type"]:WinDeviceType.BRUCE,
                 paramMap.ContainsKey("sn") ? (string)paramMap["sn"] : "",
                 paramMap.ContainsKey("IsTouch") ? (bool)paramMap["IsTouch"] : false,
                 paramMap.ContainsKey("Account") ? (string)paramMap["Account"] : "",

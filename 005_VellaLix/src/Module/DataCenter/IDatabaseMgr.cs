@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using VellaLix.Service.RestAPI.Contact;
+using VellaLix.Service.Types;
+
+namespace VellaLix.Module.DataCenter
+{
+    /// <summary>
+    /// 本地数据存储接口(DatabaseMgr / FakeDatabase)
+    /// </summary>
+    public interface IDatabaseMgr
+    {
+        void ReCreateDB();
+        void shutdown();
+        void RestoreFactory();
+        string getProxyInfo();
+        void updateProxyInfo(string proxyStr, bool isDefault = false);
+        List<string> getEntGroupConInfo(string groupId);
+        void updateEntGroupConInfo(string groupId, List<string> userIds);
+        void deleteEntGroupConInfo(string groupId, List<string> userIds);
+        void clearAllEntGroupConInfo();
+        Dictionary<string, List<DBEnterpriseContactInfo>> getEntConInfo(string[] types);
+        List<DBEnterpriseContactInfo> getEntConInfo(string type);
+        void updateEntConInfo(List<DBEnterpriseContactInfo> contactList);
+        void updateEntConInfo(DBEnterpriseContactInfo info);
+        void deleteEntConInfo(List<string> Ids);
+        void deleteEntConInfo(string Id);
+        void clearAllEntConInfo();
+        void clearAllEntConVer();
+        void updateContactsVersion(EnterpriseContactVersion info);
+        EnterpriseContactVersion getContactsVersion(string userID);
+        void updateAppSettingsInfo(DBAppSettingsInfo appSettingInfo);
+        DBAppSettingsInfo getAppSettingsInfo(string userID);
+        void updateDBVersion(int ver);
+        int getDBVersion();
+        void updateServerAddress(DBAddressInfo address, bool isDefault = false);
+        DBAddressInfo getServerAddress();
+        DBNemoRoomConfig getNemoRoomConfig();
+        void updateNemoRoomConfig(DBNemoRoomConfig config, bool waitDone = false);
+        void clearCameraPreset();
+        void delCameraPreSet(string location, int index);
+        void updateCameraPreset(string location, int index, DBCameraPresetInfo config);
+        Dictionary<string, Dictionary<int, DBCameraPresetInfo>> getCameraPresetDict();
+        void clearAllCameraSetting();
+        void delCameraSetting(string KeyId);
+        void updateCameraSetting(DBCameraParamSettingInfo config);
+        List<DBCameraParamSettingInfo> getAllCameraSetting();
+        void clearCameraAutoSwitchConfig();
+        void delCameraAutoSwitch(string location, int micChannel);
+        void updateCameraAutoSwitch(string location, int micChannel, DBCameraAutoSwitchInfo info);
+        Dictionary<string, Dictionary<int, DBCameraAutoSwitchInfo>> getCameraAutoSwitchDict();
+        void updateNotificationFloor(long floor);
+        long getNotificationFloor();
+        void getLoginUserList();
+        List<DBLoginUserInfo> getLoginUserListSync();
+        void updateLoginUser(DBLoginUserInfo userInfo);
+        void deleteLoginUser(string userID);
+        void clearAllLoginUser();
+        void getLoginUser(string userID);
+        void getCallRecordInfoList(string userID);
+        void updateCallRecordInfo(DBCallRecordInfo callInfo);
+        void deleteCallRecordInfo(string recordID);
+        void clearCallRecordInfoByUser(string userID);
+        void clearAllCallRecordInfo(bool waitDone = false);
+        bool hasScheduleById(string id);
+        void getScheduleInfoList(string yearWeek);
+        void updateScheduleInfo(DBScheduleInfo scheduleInfo);
+        void deleteScheduleInfo(string id);
+        void updateCustomerConfig(DBCustomerInfo info);
+        string getCustomerConfig();
+        void updateAutoRecallInfo(DBAutoRecallInfo info, bool isDefault = false);
+        DBAutoRecallInfo getAutoRecallInfo();
+        void updateServerRouteInfo(DBServerRouteConfig info, bool isDefault = false);
+        void deleteServerRouteInfo();
+        DBServerRouteConfig getServerRouteInfo();
+        void updateCommonStringInfo(string key, string value, bool isRestoreOp = false);
+        string getCommonStringInfo(string key, bool isRestoreOp = false);
+        List<ContactItemVo> GetContactAllHidedEndpoints();
+        void UpdateContactMembers(List<ContactMemberTable> infos);
+        void UpdateContactDepartments(List<DepartmentTable> infos);
+        void UpdateContactGroups(List<GroupTable> infos);
+        void UpdateContactRooms(List<RoomTable> infos);
+        string GetDepartmentsStringByUid(string uid);
+        List<VellaLix.Service.RestAPI.Contact.ContactItemVo> GetContactMainListData(int dId = 0, int PageIndex = 0);
+        List<ContactItemVo> GetContactMainListDataEx(string orderFirst, int dId = 0, int PageIndex = 0);
+        void ClearCurContactPageResource();
+        List<ContactItemVo> GetContactPage4Search(string key, int pageIndex, int pageNum = 100);
+        List<ContactItemVo> GetContactGroup();
+        List<ContactItemVo> GetContactRooms();
+        List<ContactItemVo> GetContactGroupMember(string groupId);
+        void ResetAllContactDB();
+        void updatePairDeviceAddr(string sAddr);
+        string getPairDeviceAddr();
+        string GetQRloginConfigr();
+        void updateQRloginConfig(DBQRloginConfig config, bool isDefault = false);
+        void UpdateEnterpriseDomain(DBEnterpriseDomain domain);
+        DBEnterpriseDomain GetEnterpriseDomain();
+        bool GetEnteringTone();
+        void UpdateEnteringTone(bool flag);
+        bool getUserFirstExperience(string userid);
+        void AddUserFirstExperience(string userid);
+        UserLoginAutoInfo getUserAutoLoginInfo(string username, string pwd);
+        void updateOrAddUserAutoLoginInfo(string username, string pwd, DateTime startTime, string loginResponseInfo);
+        void DelteAllUserLoginAutoInfo();
+        string getDbAnnotateInfo();
+        void UpdateAnnotateInfo(string info, bool isDefault = false);
+        bool UpdateOrAddUserVirBgBeautyFilterInfo(string userid, string info);
+        bool AddVirBgImgInfo(string userid, string imgPath, string imgGuid);
+        bool DelUserVirBgImgInfo(string userid, string imgGuid);
+        string GetUserVirBgBeautyFilterInfo(string userid);
+        List<UserUploadImgInfo> GetUserUploadVirBgImgs(string userid);
+    }
+}
