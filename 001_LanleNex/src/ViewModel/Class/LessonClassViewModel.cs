@@ -1032,7 +1032,7 @@ namespace LanleNex.ViewModel.Class
                         if (Uri.TryCreate(data.key, UriKind.Absolute, out Uri htmlUri)
                             && (htmlUri.Scheme == Uri.UriSchemeHttp || htmlUri.Scheme == Uri.UriSchemeHttps))
                         {
-                            System.Diagnostics.Process.Start(data.key);
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(data.key) { UseShellExecute = true });
                         }
                     }
                     catch (Exception ex)

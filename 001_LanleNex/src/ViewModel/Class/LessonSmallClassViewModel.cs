@@ -1965,7 +1965,7 @@ namespace LanleNex.ViewModel.Class
                     {
                         if (Uri.TryCreate(data.key, UriKind.Absolute, out Uri htmlUri) && (htmlUri.Scheme == Uri.UriSchemeHttp || htmlUri.Scheme == Uri.UriSchemeHttps))
                         {
-                            System.Diagnostics.Process.Start(htmlUri.AbsoluteUri);
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(htmlUri.AbsoluteUri) { UseShellExecute = true });
                         }
                     }
                     catch (Exception ex)

@@ -174,7 +174,7 @@ namespace LanleNex.ViewModel.Class
                 if (Uri.TryCreate(resource.Resource.resourcePath, UriKind.Absolute, out var uri)
                     && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
                 {
-                    Process.Start(uri.AbsoluteUri);
+                    Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
                 }
                 else
                 {
