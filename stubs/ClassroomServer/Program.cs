@@ -84,6 +84,7 @@ namespace ClassroomServer
             else if (path.StartsWith("/lesson/api/v1/")) result = LessonCall(m, path[15..], rq.QueryString);
             else if (path.StartsWith("/learn/api/v1/back/")) result = LearnCall(m, path[19..], rq.QueryString, text);
             else if (path == "/api/loginInfo/save" || path.StartsWith("/message/")) { Console.WriteLine($"{path}: {text}"); result = Ok(); }
+            else if (path.EndsWith("/soft/activation")) { Reply(ctx, 403, "{\"errorCode\":403}"); return; } // a licence activation is always refused
             else if (path.StartsWith("/api/rest/") || path.StartsWith("/admin/")) result = SdkCall(path, rq.QueryString);
             else if (path == "/apps/release/win/QuavoDex.xml") { Reply(ctx, 200, File.ReadAllBytes(Path.Combine(Dir, "QuavoDex.xml")), "application/xml"); return; }
             else { Oss(ctx, m, Uri.UnescapeDataString(path.TrimStart('/')), body, rq.ContentType); return; }
