@@ -58,7 +58,7 @@ namespace PELDAREL
                 maxSendVideoResolution = SDKMaxVideoResolution.SDK_MAX_VIDEO_1080P,
                 maxRecvVideoResolution = SDKMaxVideoResolution.SDK_MAX_VIDEO_1080P,
                 maxVideoFrameRate = SDKMaxVideoFrameRate.SDK_MAX_VIDEO_FRAME_RATE_60P,
-                loginServer = ServerSetting.Rebase("https://" + ServerAddress)
+                loginServer = ServerAddress
             };
             SDK.SetConfig(config);
         }

@@ -50,7 +50,7 @@ namespace NemoSDK
         public void SetConfig(SDKConfig config)
         {
             svc.setAppVideoParam(new AppVideoParam { MaxTxResolution = Resolution(config.maxSendVideoResolution), MaxRxResolution = Resolution(config.maxRecvVideoResolution), MaxTxFrameRate = (int)config.maxVideoFrameRate, MaxRxFrameRate = (int)config.maxVideoFrameRate });
-            svc.setServerAddress(new DBAddressInfo { mServerAddress = config.loginServer.TrimEnd('/') });
+            svc.setServerAddress(new DBAddressInfo { mServerAddress = config.loginServer });
         }
 
         public void Shutdown() => svc.shutdown();

@@ -22,7 +22,7 @@ namespace WebApiServer
         {
             return await Task.Run(() =>
             {
-                var client = new OssClient(ServerSetting.Rebase(access.endpoint), access.accessKeyId, access.accessKeySecret, access.stsToken);
+                var client = new OssClient(access.endpoint, access.accessKeyId, access.accessKeySecret, access.stsToken);
                 try
                 {
                     //文件的路径列表
@@ -55,7 +55,7 @@ namespace WebApiServer
         {
             return await Task.Run(() =>
             {
-                var client = new OssClient(ServerSetting.Rebase(access.endpoint), access.accessKeyId, access.accessKeySecret, access.stsToken);
+                var client = new OssClient(access.endpoint, access.accessKeyId, access.accessKeySecret, access.stsToken);
                 try
                 {
                     var res = client.GetObjectMetadata(access.bucket, file);
@@ -93,7 +93,7 @@ namespace WebApiServer
         {
             return Task.Run(() =>
             {
-                var client = new OssClient(ServerSetting.Rebase(access.endpoint), access.accessKeyId, access.accessKeySecret, access.stsToken);
+                var client = new OssClient(access.endpoint, access.accessKeyId, access.accessKeySecret, access.stsToken);
                 try
                 {
                     using (var requestStream = client.GetObject(access.bucket, file).Content)
