@@ -109,6 +109,12 @@ namespace NemoSDK
             _ => SDKMediaDevType.Undefined,
         };
 
+        private static SDKConfAudioMuteState AudioMuteState(ConfAudioMuteStateManaged s) => s switch
+        {
+            ConfAudioMuteStateManaged.CAMS_NORMAL => SDKConfAudioMuteState.NORMAL,
+            ConfAudioMuteStateManaged.CAMS_UNMUTE => SDKConfAudioMuteState.UNMUTE,
+            _ => SDKConfAudioMuteState.NO_COMMAND,
+        };
         private static SDKLoginInfo LoginInfo(LoginResponse r) => new SDKLoginInfo { userNumber = r.nemoNumber, userName = r.userProfile?.displayName, confDevInfo = new SDKConfDevInfo { deviceId = r.userDevice?.id ?? 0 } };
 
         private static SDKVideoStreamInfo Stream(int participantId, string sourceId, bool shown, bool audioMute, bool isContent)
@@ -148,6 +154,7 @@ namespace NemoSDK
             "onVideoStreamChanged" => c => { SDKVideoStreamInfo[] s = Streams(a[0]); c.OnVideoStreams(s, s.Length); },
             "onMediaDeviceChanged" => c => c.OnDeviceEvent(DeviceEvent((MediaDevEventParamManaged)a[0])),
             "onDualStreamStateChanged" => c => c.OnContentState((DualStreamStateManaged)a[1] == DualStreamStateManaged.DS_SENDING ? SDKShareState.SHARING : SDKShareState.IDLE),
+            "onConfMgmtStateChanged" => c => c.OnConfManagmentState(new SDKConfManagmentState { audioMuteState = AudioMuteState(((ConfMgmtInfoManaged)a[0]).audioMuteState) }),
             "onNetworkIndicatorLevel" => c => c.OnNetworkIndicatorLevel((int)a[0]),
             "onCallInvitation" => c => c.OnIncomingCall(new SDKIncomingCallInfo()),
             "onHoldMedia" => c => c.onHoldMedia((int)a[0], (bool)a[1]),

@@ -17,6 +17,7 @@ namespace WinXYSDK
     public enum CallModeManaged { }
     public enum CallStateManaged { CS_CONNECTED, CS_DISCONNECTED }
     public enum CameraControlProperty { }
+    public enum ConfAudioMuteStateManaged { CAMS_NO_COMMAND, CAMS_NORMAL, CAMS_UNMUTE }
     public enum DualStreamModeManaged { DS_SEND_MODE }
     public enum DualStreamStateManaged { DS_IDLE, DS_SENDING }
     public enum DualStreamTypeManaged { DS_TYPE_NORMAL, DS_TYPE_ANNOTATION }
@@ -63,7 +64,7 @@ namespace WinXYSDK
     public class ClientParamManaged { }
     public class ConfereeStateInfoManaged { }
     public class ConfInfoManaged { }
-    public class ConfMgmtInfoManaged { }
+    public class ConfMgmtInfoManaged { public ConfAudioMuteStateManaged audioMuteState; }
     public class DisplayDevInfoManaged { }
     public class DisplayManaged { }
     public class ExStreamStateManaged { }

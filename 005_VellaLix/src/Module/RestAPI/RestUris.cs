@@ -1835,8 +1835,8 @@ namespace VellaLix.Module.RestAPI
         #region sdk auto register
         public Uri getSDKAutoRegisterAndLoginUrl(string extId, string displayName, string extUserId)
         {
-            string path = mApiRestV3Prefix + "en/sdk/autoRegisterAndLogin?extId=" + extId +
-                "&displayName=" + displayName + "&externalUserId=" + extUserId;
+            string path = mApiRestV3Prefix + "en/sdk/autoRegisterAndLogin?extId=" + Uri.EscapeDataString(extId) +
+                "&displayName=" + Uri.EscapeDataString(displayName) + "&externalUserId=" + Uri.EscapeDataString(extUserId);
             return httpUri(mServer, path);
         }
         #endregion
