@@ -51,6 +51,8 @@ namespace ClassroomServer
         {
             int port = args.Length > 0 && int.TryParse(args[^1], out var p) ? p : 5080;
             Self = "http://127.0.0.1:" + port;
+            var here = RegionInfo.CurrentRegion; // the client preselects the machine's region, so the stand-in lists it too
+            if (!Regions.Exists(r => r.iso2 == here.TwoLetterISORegionName)) Regions.Add(R(Regions.Count + 1, here.EnglishName, here.NativeName, here.TwoLetterISORegionName, ""));
             Entries = JsonConvert.DeserializeObject<List<Entry>>(File.ReadAllText(Path.Combine(Dir, "lessons.json")).Replace("{server}", Self));
             var listener = new HttpListener();
             listener.Prefixes.Add(Self + "/");
