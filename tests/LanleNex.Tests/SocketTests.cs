@@ -13,8 +13,24 @@ using Xunit;
 
 namespace LanleNex.Tests
 {
-    public class SocketTests
+    public class SocketTests : IDisposable
     {
+        readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 3569);
+        readonly LanleNexSocket socket = new LanleNexSocket();
+
+        public SocketTests()
+        {
+            listener.Start();
+            Environment.SetEnvironmentVariable("QUAVODEX_SERVER", "http://127.0.0.1:5080");
+        }
+
+        public void Dispose()
+        {
+            socket.Dispose();
+            listener.Stop();
+            Environment.SetEnvironmentVariable("QUAVODEX_SERVER", null);
+        }
+
         static async Task<string> ReadFrame(NetworkStream stream)
         {
             var head = new byte[2];
@@ -33,44 +49,54 @@ namespace LanleNex.Tests
         [Fact]
         public async Task JoiningARoomSendsInitAndOnlyThatRoomsSignalsAreRaised()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 3569);
-            listener.Start();
-            Environment.SetEnvironmentVariable("QUAVODEX_SERVER", "http://127.0.0.1:5080");
-            var socket = new LanleNexSocket();
             var handUps = new BlockingCollection<HandUpResponse>();
             var plays = new BlockingCollection<List<InitResponse>>();
             socket.HandUpEvent = handUps.Add;
             socket.PlaysEvent = plays.Add;
-            try
-            {
-                Assert.True(socket.Connect(new InitRequest { roomid = "R1", playerid = "P1", userid = "7", username = "amy", playerdevice = 1 }));
-                using var peer = await listener.AcceptTcpClientAsync();
-                var stream = peer.GetStream();
 
-                var init = JObject.Parse(await ReadFrame(stream));
-                Assert.Equal("INIT", (string)init["SignalInit"]["event"]);
-                Assert.Equal("R1", (string)init["SignalInit"]["req"]["roomid"]);
-                Assert.Equal("7", (string)init["SignalInit"]["req"]["userid"]);
-                Assert.Equal(1, (int)init["SignalInit"]["req"]["playerdevice"]);
+            Assert.True(socket.Connect(new InitRequest { roomid = "R1", playerid = "P1", userid = "7", username = "amy", playerdevice = 1 }));
+            using var peer = await listener.AcceptTcpClientAsync();
+            var stream = peer.GetStream();
 
-                await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"handup\",\"data\":{\"roomid\":\"R2\",\"playerid\":\"P9\",\"instruct\":10001}}"));
-                await Task.Delay(300);
-                await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"HANDUP\",\"data\":{\"roomid\":\"R1\",\"playerid\":\"P2\",\"instruct\":10001}}"));
+            var init = JObject.Parse(await ReadFrame(stream));
+            Assert.Equal("INIT", (string)init["SignalInit"]["event"]);
+            Assert.Equal("R1", (string)init["SignalInit"]["req"]["roomid"]);
+            Assert.Equal("7", (string)init["SignalInit"]["req"]["userid"]);
+            Assert.Equal(1, (int)init["SignalInit"]["req"]["playerdevice"]);
 
-                Assert.True(handUps.TryTake(out var handUp, TimeSpan.FromSeconds(5)));
-                Assert.Equal(("R1", "P2", 10001), (handUp.roomid, handUp.playerid, handUp.instruct));
-                Assert.False(handUps.TryTake(out _, TimeSpan.FromMilliseconds(300)));
+            await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"handup\",\"data\":{\"roomid\":\"R2\",\"playerid\":\"P9\",\"instruct\":10001}}"));
+            await Task.Delay(300);
+            await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"HANDUP\",\"data\":{\"roomid\":\"R1\",\"playerid\":\"P2\",\"instruct\":10001}}"));
 
-                await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"PLAYS\",\"data\":[{\"RoomId\":\"R1\",\"PlayId\":\"P1\",\"UserName\":\"amy\"},{\"RoomId\":\"R2\",\"PlayId\":\"P9\"}]}"));
-                Assert.True(plays.TryTake(out var players, TimeSpan.FromSeconds(5)));
-                Assert.Equal("amy", Assert.Single(players).UserName);
-            }
-            finally
-            {
-                socket.Dispose();
-                listener.Stop();
-                Environment.SetEnvironmentVariable("QUAVODEX_SERVER", null);
-            }
+            Assert.True(handUps.TryTake(out var handUp, TimeSpan.FromSeconds(5)));
+            Assert.Equal(("R1", "P2", 10001), (handUp.roomid, handUp.playerid, handUp.instruct));
+            Assert.False(handUps.TryTake(out _, TimeSpan.FromMilliseconds(300)));
+
+            await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"PLAYS\",\"data\":[{\"RoomId\":\"R1\",\"PlayId\":\"P1\",\"UserName\":\"amy\"},{\"RoomId\":\"R2\",\"PlayId\":\"P9\"}]}"));
+            Assert.True(plays.TryTake(out var players, TimeSpan.FromSeconds(5)));
+            Assert.Equal("amy", Assert.Single(players).UserName);
+        }
+
+        [Fact]
+        public async Task TheRoomsCupCountdownAndQuestionPushesAreRaisedWithTheirData()
+        {
+            var cups = new BlockingCollection<CupResponse>();
+            var countDowns = new BlockingCollection<CountDownResponse>();
+            var questions = new BlockingCollection<QuestionResponse>();
+            (socket.CUPEvent, socket.CountDownEvent, socket.QuestionEvent) = (cups.Add, countDowns.Add, questions.Add);
+
+            Assert.True(socket.Connect(new InitRequest { roomid = "R1", playerid = "P1", userid = "7" }));
+            using var peer = await listener.AcceptTcpClientAsync();
+            await peer.GetStream().WriteAsync(Frame("{\"code\":200,\"event\":\"CUP\",\"data\":{\"roomid\":\"R1\",\"playerid\":\"P2\",\"username\":\"bo\",\"count\":3}}")
+                .Concat(Frame("{\"code\":200,\"event\":\"COUNTDOWN\",\"data\":{\"roomid\":\"R1\",\"instruct\":10001,\"time\":60}}"))
+                .Concat(Frame("{\"code\":200,\"event\":\"QUESTION\",\"data\":{\"roomid\":\"R1\",\"questionid\":\"5\",\"answertype\":30001,\"instruct\":10001,\"time\":30,\"optionids\":[\"8\",\"9\"]}}")).ToArray());
+
+            Assert.True(cups.TryTake(out var cup, TimeSpan.FromSeconds(5)));
+            Assert.Equal(("P2", "bo", 3), (cup.playerid, cup.username, cup.count));
+            Assert.True(countDowns.TryTake(out var countDown, TimeSpan.FromSeconds(5)));
+            Assert.Equal((true, 60), (countDown.IsBegin, countDown.time));
+            Assert.True(questions.TryTake(out var question, TimeSpan.FromSeconds(5)));
+            Assert.Equal(("5", 30001, 30, "8,9"), (question.questionid, question.answertype, question.time, string.Join(",", question.optionids)));
         }
     }
 }
