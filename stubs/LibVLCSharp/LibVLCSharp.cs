@@ -1,5 +1,5 @@
 // Stands in for LibVLCSharp (namespace LibVLCSharp.Shared) over the native libvlc, which is not served.
-// A plain stand-in: it loads no native code, and decodes and draws nothing; the player only keeps what it is given.
+// A plain stand-in: it loads no native code, and decodes and draws nothing.
 using System;
 
 namespace LibVLCSharp.Shared
@@ -16,12 +16,7 @@ namespace LibVLCSharp.Shared
 
     public class Media
     {
-        public Media(LibVLC libVLC, Uri uri)
-        {
-            Uri = uri;
-        }
-
-        public Uri Uri { get; }
+        public Media(LibVLC libVLC, Uri uri) { }
     }
 
     public class MediaPlayer : IDisposable
@@ -31,21 +26,13 @@ namespace LibVLCSharp.Shared
         /// <summary>The window the video would be drawn into.</summary>
         public IntPtr Hwnd { get; set; }
 
-        public Media Media { get; private set; }
+        /// <summary>Playback starts when there is a media to play.</summary>
+        public bool Play(Media media) => media != null;
 
-        public bool IsPlaying { get; private set; }
+        public void Pause() { }
 
-        public bool Play(Media media)
-        {
-            Media = media;
-            IsPlaying = media != null;
-            return IsPlaying;
-        }
+        public void Stop() { }
 
-        public void Pause() => IsPlaying = false;
-
-        public void Stop() => IsPlaying = false;
-
-        public void Dispose() => Stop();
+        public void Dispose() { }
     }
 }
