@@ -14,9 +14,11 @@ namespace LibVLCSharp.Shared
         public void Dispose() { }
     }
 
-    public class Media
+    public class Media : IDisposable
     {
         public Media(LibVLC libVLC, Uri uri) { }
+
+        public void Dispose() { }
     }
 
     public class MediaPlayer : IDisposable

@@ -41,7 +41,12 @@ namespace LanleNex.View.Class
         private void Play()
         {
             if (Player != null && files.SelectedItem is MediaOnLineFile file && !string.IsNullOrEmpty(file.Url))
-                Player.Play(new Media(VLC, new Uri(file.Url)));
+            {
+                using (var media = new Media(VLC, new Uri(file.Url)))
+                {
+                    Player.Play(media);
+                }
+            }
         }
 
         private void files_SelectionChanged(object sender, SelectionChangedEventArgs e) => Play();

@@ -49,7 +49,11 @@ namespace LanleNex.View.Class
 
         public bool Start(string url)
         {
-            return Player != null && Player.Play(new LibVLCSharp.Shared.Media(VLC, new Uri(url)));
+            if (Player == null) return false;
+            using (var media = new LibVLCSharp.Shared.Media(VLC, new Uri(url)))
+            {
+                return Player.Play(media);
+            }
         }
 
         public bool Stop()
