@@ -177,6 +177,7 @@ namespace LanleNex.ViewModel.AppConfig
             catch (Exception ex)
             {
                 LogUtility.Error("保存意见反馈异常", ex);
+                ShellViewModel.Shell.ShowErrorMessageNoWait("StrSysServerError");
             }
             finally
             {
