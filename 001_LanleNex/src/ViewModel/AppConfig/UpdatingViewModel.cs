@@ -141,6 +141,12 @@ namespace LanleNex.ViewModel.AppConfig
                         int index = 0;
                         client.DownloadFileCompleted += async (sender, e) =>
                         {
+                            if (e.Error != null || e.Cancelled)
+                            {
+                                Message = "Download Fail:" + (e.Error != null ? e.Error.Message : "Cancelled");
+                                return;
+                            }
+
                             //wait the async operation complete to start next download
                             while (client.IsBusy)
                             {
@@ -161,6 +167,8 @@ namespace LanleNex.ViewModel.AppConfig
                                 index++;
                                 if (index >= projects.Count)
                                 {
+                                    client.Dispose();
+                                    AfterDownloaded(projects, tempdirectory);
                                     return;
                                 }
                             }
@@ -264,6 +272,11 @@ namespace LanleNex.ViewModel.AppConfig
         {
             foreach (var project in updateprojects)
             {
+                if (string.IsNullOrEmpty(project.LocalTempPath))
+                {
+                    continue;
+                }
+
                 project.Status = 3;
                 if (project.LocalTempPath.ToLower().EndsWith(".exe"))
                 {
@@ -288,7 +301,19 @@ namespace LanleNex.ViewModel.AppConfig
                     continue;
                 }
 
-                using (ZipArchive archive = ZipFile.OpenRead(project.LocalTempPath))
+                ZipArchive openedArchive;
+                try
+                {
+                    openedArchive = ZipFile.OpenRead(project.LocalTempPath);
+                }
+                catch (Exception openex)
+                {
+                    LogUtility.Error("UnZipFile 解压更新包异常", openex);
+                    project.Status = 4;
+                    return false;
+                }
+
+                using (ZipArchive archive = openedArchive)
                 {
                     try
                     {
