@@ -222,6 +222,7 @@ namespace LanleNex.ViewModel.Class
 
         private string searchText;
         private bool issearching;
+        private bool searchPending;
         public string SearchText
         {
             get { return searchText; }
@@ -235,7 +236,7 @@ namespace LanleNex.ViewModel.Class
         }
         public async void SearchUser()
         {
-            if (issearching) return;
+            if (issearching) { searchPending = true; return; }
             List<IUser> users = Server.UserList.Where(p => !"Screen".Equals(p.Name)).ToList();
             var spectators = Lesson?.spectator_student_id_list;
             issearching = true;
@@ -247,6 +248,11 @@ namespace LanleNex.ViewModel.Class
             UserList = users;
             OnPropertyChanged(nameof(UserList));
             issearching = false;
+            if (searchPending)
+            {
+                searchPending = false;
+                SearchUser();
+            }
         }
     }
 }
