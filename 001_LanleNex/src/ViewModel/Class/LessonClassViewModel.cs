@@ -303,13 +303,13 @@ namespace LanleNex.ViewModel.Class
 
         private void CloseFullWindow()
         {
-            if (FullWindow is not null && FullWindow.IsVisible)
+            Application.Current.Dispatcher.Invoke(() =>
             {
-                Application.Current.Dispatcher.Invoke(() =>
+                if (FullWindow is not null && FullWindow.IsVisible)
                 {
                     FullWindow.Close();
-                });
-            }
+                }
+            });
         }
         #endregion
 
