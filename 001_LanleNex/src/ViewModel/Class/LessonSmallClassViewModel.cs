@@ -504,7 +504,7 @@ namespace LanleNex.ViewModel.Class
                 {
                     Trace.WriteLine("教师有一个视频流");
                     SmallClassView.SetTeacherContentVideo(null);
-                    SetTeacherVideo(TeacherContent != null && TeacherContent.HaveStream && !TeacherContent.IsVideoMute ? TeacherContent.Video : Teacher.IMUser.IsVideoMute ? null : Teacher.IMUser.Video);
+                    SetTeacherVideo(TeacherContent != null && TeacherContent.HaveStream && !TeacherContent.IsVideoMute ? TeacherContent.Video : Teacher == null || Teacher.IMUser == null || Teacher.IMUser.IsVideoMute ? null : Teacher.IMUser.Video);
                 }
             }
 
@@ -1832,7 +1832,7 @@ namespace LanleNex.ViewModel.Class
                             ids = string.IsNullOrEmpty(ids) ? item.Value : ids + "," + item.Value;
                         }
                     }
-                    List<string> tempIds = Question.correctanswer.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(p => p).ToList();
+                    List<string> tempIds = (Question.correctanswer ?? string.Empty).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(p => p).ToList();
                     string rights = string.Empty;
                     foreach (var item in tempIds)
                     {
@@ -1989,6 +1989,10 @@ namespace LanleNex.ViewModel.Class
         protected override void OnActivate()
         {
             base.OnActivate();
+            if (_heartBeatLessonId != null)
+            {
+                StartHeartBeat(_heartBeatLessonId, _heartBeatUserId);
+            }
             if (!string.IsNullOrEmpty(HtmlAddress))
             {
                 HasHtml = true;
@@ -2200,10 +2204,17 @@ namespace LanleNex.ViewModel.Class
             GC.Collect();
         }
 
+        private bool _heartBeatRunning;
+        private string _heartBeatLessonId;
+        private long _heartBeatUserId;
+
         private async void StartHeartBeat(string lessonId, long userId)
         {
-            if (long.TryParse(lessonId, out long lenid))
+            _heartBeatLessonId = lessonId;
+            _heartBeatUserId = userId;
+            if (long.TryParse(lessonId, out long lenid) && !_heartBeatRunning)
             {
+                _heartBeatRunning = true;
                 await Task.Run(() =>
                 {
                     while (IsActive)
@@ -2212,6 +2223,11 @@ namespace LanleNex.ViewModel.Class
                         WebApiServer.LearnServer.Server.SaveHeartBeat(lenid, userId, "WIN");
                     }
                 });
+                _heartBeatRunning = false;
+                if (IsActive)
+                {
+                    StartHeartBeat(lessonId, userId);
+                }
             }
         }
         #endregion
