@@ -186,7 +186,8 @@ namespace LanleNex.ViewModel.Class
                 return;
             IsRefreshing = true;
             MinuteTick?.Stop();
-            var date = SelectedData.Date;
+            var day = SelectedData;
+            var date = day.Date;
             WebApiServer.Model.Response<WebApiServer.Model.PageData<WebApiServer.Model.Lesson>> response = await WebApiServer.LessonServer.Server.StudentLessons(date);
             if (response != null && response.code == 1)
             {
@@ -247,7 +248,7 @@ namespace LanleNex.ViewModel.Class
                     }
                 }
                 #endregion
-                SelectedData.Lessons = response.data.records;
+                day.Lessons = response.data.records;
                 OnPropertyChanged(nameof(SelectedData));
             }
             else if (response == null || response.code != 1)
