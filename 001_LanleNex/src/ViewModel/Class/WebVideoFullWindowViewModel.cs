@@ -77,7 +77,18 @@ namespace LanleNex.ViewModel.Class
             {
                 while (testing)
                 {
-                    var response = await httpClient.GetAsync(WebVideoPath);
+                    HttpResponseMessage response;
+                    try
+                    {
+                        response = await httpClient.GetAsync(WebVideoPath);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogUtility.Error(ex);
+                        //等待5s五继续检测
+                        await System.Threading.Tasks.Task.Delay(5000);
+                        continue;
+                    }
                     if (response.StatusCode == System.Net.HttpStatusCode.OK)
                     {
                         await response.Content.ReadAsStringAsync();
@@ -134,6 +145,11 @@ namespace LanleNex.ViewModel.Class
             catch (Exception ex)
             {
                 LogUtility.Error(ex);
+                if (IsActive)
+                {
+                    IsPlaying = WebVideoFullWindow.Stop();
+                    RefreshWebVideo();
+                }
             }
             finally
             {
