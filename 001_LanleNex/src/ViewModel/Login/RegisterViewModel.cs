@@ -259,7 +259,7 @@ namespace LanleNex.ViewModel.Login
             {
                 if (!RegisterWay)
                 {
-                    return !string.IsNullOrWhiteSpace(EmailAddress) && Regex.IsMatch(EmailAddress, "^[a-zA-Z0-9_-]+@[a-zA-Z0-9_-]+(\\.[a-zA-Z0-9_-]+)+$");
+                    return !string.IsNullOrWhiteSpace(EmailAddress) && Regex.IsMatch(EmailAddress, "^[a-zA-Z0-9_.+-]+@[a-zA-Z0-9_-]+(\\.[a-zA-Z0-9_-]+)+$");
                 }
                 else
                 {
@@ -353,6 +353,7 @@ namespace LanleNex.ViewModel.Login
             while (Seconds > 0 && IsActive)
             {
                 await Task.Delay(TimeSpan.FromSeconds(1));
+                if (ShowSuccess) break;
                 Seconds--;
                 StrSeconds = string.Format(temp, Seconds);
             }
