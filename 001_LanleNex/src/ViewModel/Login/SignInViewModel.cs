@@ -188,7 +188,7 @@ namespace LanleNex.ViewModel.Login
                 var request = new CaptchasRequest()
                 {
                     type = true,
-                    value = response.data.region.area_code + "-" + UserName,
+                    value = response.data.region?.area_code + "-" + UserName,
                     language = response.data.region != null && "86".Equals(response.data.region.area_code) ? "ZH" : "EN",
                     organization = "AiChinese"
                 };
