@@ -112,6 +112,8 @@ namespace LanleNex.ViewModel.Login
             {//更新完成，关闭软件
                 System.Windows.Application.Current.Shutdown();
             }
+            else if (((ShellViewModel.Shell as Screen)?.View as Window) is Window hiddenWindow)
+                hiddenWindow.Show();
         }
         public void GoChangePassword()
         {
