@@ -75,6 +75,15 @@ namespace LanleNex.Tests
             await stream.WriteAsync(Frame("{\"code\":200,\"event\":\"PLAYS\",\"data\":[{\"RoomId\":\"R1\",\"PlayId\":\"P1\",\"UserName\":\"amy\"},{\"RoomId\":\"R2\",\"PlayId\":\"P9\"}]}"));
             Assert.True(plays.TryTake(out var players, TimeSpan.FromSeconds(5)));
             Assert.Equal("amy", Assert.Single(players).UserName);
+
+            var split = Frame("{\"code\":200,\"event\":\"HANDUP\",\"data\":{\"roomid\":\"R1\",\"playerid\":\"P3\",\"instruct\":10002}}");
+            foreach (var (start, length) in new[] { (0, 1), (1, 20), (21, split.Length - 21) })
+            {
+                await stream.WriteAsync(split.AsMemory(start, length));
+                await Task.Delay(300);
+            }
+            Assert.True(handUps.TryTake(out handUp, TimeSpan.FromSeconds(5)));
+            Assert.Equal("P3", handUp.playerid);
         }
 
         [Fact]

@@ -93,6 +93,8 @@ namespace IMSocket
                     xLine.AddRange(data);
                     var list = xLine.ToArray();
                     Client.BeginSend(list, 0, list.Length, SocketFlags.None, out SocketError errorCode, new AsyncCallback(SendCallback), null);
+                    if (errorCode != SocketError.Success && errorCode != SocketError.IOPending)
+                        LogUtility.Error("Socket Send Error", new SocketException((int)errorCode));
                 }
                 catch (Exception ex)
                 {
@@ -160,7 +162,7 @@ namespace IMSocket
                 if (Client != null && Client.Connected)
                     Client.EndReceive(result);
                 var data = result.AsyncState as byte[];
-                if (data != null && data.Length > 2)
+                if (data != null && data.Length > 0)
                 {
                     AsyncBytes(data);
                 }
@@ -176,8 +178,20 @@ namespace IMSocket
             }
         }
 
+        private byte[] pendingBytes = new byte[0];
+
         void AsyncBytes(byte[] bytes)
         {
+            if (pendingBytes.Length > 0)
+            {
+                bytes = pendingBytes.Concat(bytes).ToArray();
+                pendingBytes = new byte[0];
+            }
+            if (bytes.Length < 2)
+            {
+                pendingBytes = bytes;
+                return;
+            }
             var length = new byte[] { bytes[0], bytes[1] };
             var len = BitConverter.ToUInt16(BitConverter.IsLittleEndian ? length.Reverse().ToArray() : length, 0);
             var realLength = len + 2;
@@ -190,12 +204,20 @@ namespace IMSocket
                     this.AsyncBytes(bytes.Skip(realLength).ToArray());
                 }
             }
+            else if (len > 0)
+            {
+                pendingBytes = bytes;
+            }
         }
 
         public InitRequest InitParam { get; private set; }
 
+        private int heartbeatRunning;
+
         async void Heartbeat()
         {
+            if (System.Threading.Interlocked.Exchange(ref heartbeatRunning, 1) == 1)
+                return;
             await Task.Run(() =>
             {
                 TimeSpan t = TimeSpan.FromSeconds(5);
@@ -205,10 +227,12 @@ namespace IMSocket
                     System.Threading.Thread.Sleep(t);
                 }
             });
+            heartbeatRunning = 0;
         }
 
         void INIT()
         {
+            pendingBytes = new byte[0];
             this.SendObject(this.InitParam, "INIT", "SignalInit");
         }
 
