@@ -95,7 +95,8 @@ namespace IMSocket
                 System.Net.Sockets.SocketAsyncEventArgs connectArgs = new System.Net.Sockets.SocketAsyncEventArgs();
                 connectArgs.Completed += new EventHandler<System.Net.Sockets.SocketAsyncEventArgs>(asyncConnected);
                 connectArgs.RemoteEndPoint = new IPEndPoint(IPAddress.Parse(ip), port);
-                Client.ConnectAsync(connectArgs);
+                if (!Client.ConnectAsync(connectArgs))
+                    asyncConnected(Client, connectArgs);
             }
             catch (Exception ex)
             {
@@ -115,6 +116,8 @@ namespace IMSocket
             {
                 byte[] data = encoding.GetBytes(message);
                 Client.BeginSend(data, 0, data.Length, SocketFlags.None, out SocketError errorCode, new AsyncCallback(SendCallback), null);
+                if (errorCode != SocketError.Success && errorCode != SocketError.IOPending)
+                    CommonUtility.LogUtility.Error("Socket Send Error", new SocketException((int)errorCode));
             }
         }
 
@@ -126,6 +129,8 @@ namespace IMSocket
             try
             {
                 Client.EndSend(result, out SocketError errorCode);
+                if (errorCode != SocketError.Success)
+                    CommonUtility.LogUtility.Error("Socket SendCallback Error", new SocketException((int)errorCode));
             }
             catch (Exception ex)
             {
