@@ -856,12 +856,13 @@ namespace IStreamCommunication
                     return CreateBitmapSourceFromBitmap(bitmap);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogUtility.Error("屏幕截图失败", ex);
             }
 
-            // Any failure, such as a bad size or no access to the desktop, is swallowed without
-            // logging and ends here with null.
+            // Any failure, such as a bad size or no access to the desktop, is logged and ends
+            // here with null.
             return null;
         }
 
