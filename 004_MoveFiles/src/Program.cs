@@ -74,9 +74,18 @@ namespace MoveFiles
 
                 Process.Start(updateDirectory + args[2]);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Console.Error.WriteLine(ex);
+                Environment.ExitCode = 1;
+                try
+                {
+                    Process.Start(updateDirectory + args[2]);
+                }
+                catch (Exception startEx)
+                {
+                    Console.Error.WriteLine(startEx);
+                }
             }
         }
 

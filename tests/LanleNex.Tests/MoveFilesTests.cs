@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace LanleNex.Tests
@@ -38,6 +39,21 @@ namespace LanleNex.Tests
             Assert.Equal("new", File.ReadAllText(program + "QuavoDex.dll"));
             Assert.Equal("cup", File.ReadAllText(program + "Music.txt"));
             Assert.Equal("new", File.ReadAllText(download + "QuavoDex.dll"));
+        }
+
+        [Fact]
+        public void AFailedCopyStillStartsTheProgramAgain()
+        {
+            var program = ProgramFolder();
+            var download = Folder("download");
+            File.WriteAllText(program + "QuavoDex.exe", "#!/bin/sh\necho started > \"$(dirname \"$0\")/started.txt\"\n");
+            File.SetUnixFileMode(program + "QuavoDex.exe", UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            Directory.CreateDirectory(program + "Locked.dll");
+            File.WriteAllText(download + "Locked.dll", "new");
+
+            Run(program, "0", download);
+
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(program + "started.txt"), 5000));
         }
 
         [Fact]
