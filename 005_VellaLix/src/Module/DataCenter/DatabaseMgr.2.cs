@@ -567,8 +567,10 @@ namespace VellaLix.Module.DataCenter
             try
             {
                 string strQuery = "select [address] from " + serverAddressTableName;
-                OleDbCommand myOleDbCommand = new OleDbCommand(strQuery, GetOleDbConnection());
-                address = (string)myOleDbCommand.ExecuteScalar();
+                using (OleDbCommand myOleDbCommand = new OleDbCommand(strQuery, GetOleDbConnection()))
+                {
+                    address = (string)myOleDbCommand.ExecuteScalar();
+                }
             }
             catch (Exception e)
             {
@@ -581,10 +583,11 @@ namespace VellaLix.Module.DataCenter
             DBAddressInfo address = null;
             string jsonAddr = string.Empty;
             bool isJson = false;
+            OleDbDataAdapter myOleDbDataAdapter = null;
             try
             {
                 string strQuery = "select * from " + serverAddressTableName;//return the first record(the only one)
-                OleDbDataAdapter myOleDbDataAdapter = new OleDbDataAdapter(strQuery, GetOleDbConnection());
+                myOleDbDataAdapter = new OleDbDataAdapter(strQuery, GetOleDbConnection());
 
                 DataSet myDataSet = new DataSet();
                 myOleDbDataAdapter.Fill(myDataSet, serverAddressTableName);
@@ -648,6 +651,15 @@ namespace VellaLix.Module.DataCenter
             catch (Exception e)
             {
                 log.Error("get serverAddress error:: " + e);
+            }
+
+            if (myOleDbDataAdapter != null)
+            {
+                if (myOleDbDataAdapter.SelectCommand != null)
+                {
+                    myOleDbDataAdapter.SelectCommand.Dispose();
+                }
+                myOleDbDataAdapter.Dispose();
             }
 
             log.Debug("getServerAddress_priv:" + JsonUtil.toJson(address));
