@@ -97,7 +97,8 @@ namespace VellaLix.Module.DataCenter
                     // list, all at matching positions.
                     act = "insert into " + tableName + " ([SN], [swversion], [hwversion], [devicename], [devicenumber], [serverAddress], [videoinputDev], [audioinputDev], [audiooutputDev], [language], [autoanswer], [isdhcp], [ipaddress], [gateway], [submask], [dns1], [dns2], [volume], [oobflag], [cameraAutoSwitchFlag], [dotDisturbIncall], [feccClosed], [Screenoffset_left], [Screenoffset_top], [Screenoffset_width], [Screenoffset_height],[layoutmode],[layoutbasemode],[mIsProxySet],[mProxyDomain],[mProxyPort],[mProxyAuthMode],[mIsUdpForwardSet],[mForwardDomain],[mForwarPort],[mDVIorVGA],[mMainWindowScreenIndex],[mMEHardSupportTouch],[mSoftKeyboradOpen],[mStartupOnReboot],[mEnabledAEDumper],[mLocalViewMirror],[mSysSleepTime],[mScreenSaversTime],[mOpen4KTest],[mInput1ECEnable],[mInput1MusicEnable],[mInput2Open],[mInput2MusicEnable],[mInput2MixOutput],[mCustomerExperienceNemo],[mCustomerServiceNemo],[mCustomerServicePhone],[mRecordingNotify],[mAPPassword],[mAPIsOpened],[mIsSocks5ProxySet],[mSock5ProxyDomain],[mSock5ProxyPort],[mSock5Username],[mSock5Password],[mOnlyShowChairman],[mDisplayNameSizeIndex],[mCanBeCalledIndex],[mHdmiContentWithAudio],[mHttpPort],[mHttpsPort]) values (@key,@swversion,@hwversion,@devicename,@devicenumber,@serverAddress,@videoinputDev,@audioinputDev,@audiooutputDev,@language,@autoanswer, @isdhcp,@ipaddress,@gateway,@submask,@dns1,@dns2,@volume,@oobflag,@cameraAutoSwitchFlag,@dotDisturbIncall,@feccClosed,@Screenoffset_left,@Screenoffset_top,@Screenoffset_width,@Screenoffset_height,@layoutmode,@layoutbasemode,@mIsProxySet,@mProxyDomain,@mProxyPort,@mProxyAuthMode,@mIsUdpForwardSet,@mForwardDomain,@mForwarPort,@mDVIorVGA,@mMainWindowScreenIndex,@mMEHardSupportTouch,@mSoftKeyboradOpen,@mStartupOnReboot,@mEnabledAEDumper,@mLocalViewMirror,@mSysSleepTime,@mScreenSaversTime,@mOpen4KTest,@mInput1ECEnable,@mInput1MusicEnable,@mInput2Open,@mInput2MusicEnable,@mInput2MixOutput,@mCustomerExperienceNemo,@mCustomerServiceNemo,@mCustomerServicePhone,@mRecordingNotify,@mAPPassword,@mAPIsOpened,@mIsSocks5ProxySet,@mSock5ProxyDomain,@mSock5ProxyPort,@mSock5Username,@mSock5Password,@mOnlyShowChairman,@mDisplayNameSizeIndex,@mCanBeCalledIndex,@mHdmiContentWithAudio,@mHttpPort,@mHttpsPort)";
                 }
-                OleDbCommand act_cmd = new OleDbCommand(act, this.GetOleDbConnection());
+                using (OleDbCommand act_cmd = new OleDbCommand(act, this.GetOleDbConnection()))
+                {
                 // On insert, @key binds to the first placeholder of values (@key,@swversion,...),
                 // so it has to be added first.
                 if (!isExist)
@@ -192,6 +193,7 @@ namespace VellaLix.Module.DataCenter
                 {
                     log.Error("add/update user(" + key + ") failure");
                 }
+                }
             }
             catch (Exception e)
             {
@@ -230,9 +232,12 @@ namespace VellaLix.Module.DataCenter
                 // select * returns whatever columns the table has right now, which lets the
                 // Columns.Contains checks below detect an older schema.
                 string act = "select * from " + nemoRoomConfigTableName;
-                OleDbDataAdapter adapt = new OleDbDataAdapter(act, this.GetOleDbConnection());
                 DataSet ds = new DataSet();
-                adapt.Fill(ds, nemoRoomConfigTableName);
+                using (OleDbDataAdapter adapt = new OleDbDataAdapter(act, this.GetOleDbConnection()))
+                using (OleDbCommand select_cmd = adapt.SelectCommand)
+                {
+                    adapt.Fill(ds, nemoRoomConfigTableName);
+                }
                 // Only the first row is used; any further rows are ignored.
                 if (ds.Tables[nemoRoomConfigTableName].Rows.Count > 0)
                 {
@@ -569,7 +574,8 @@ namespace VellaLix.Module.DataCenter
                 string tableName = cameraPresetTableName;
                 // No where clause, so every preset row for every location is removed.
                 string act = "delete from " + tableName;
-                OleDbCommand act_cmd = new OleDbCommand(act, this.GetOleDbConnection());
+                using (OleDbCommand act_cmd = new OleDbCommand(act, this.GetOleDbConnection()))
+                {
     
                 int retVal = act_cmd.ExecuteNonQuery();
                 // Deleting from an already empty table affects zero rows, and that case is also
@@ -577,6 +583,7 @@ namespace VellaLix.Module.DataCenter
                 if (retVal <= 0)
                 {
                     log.Error("clear cameraPresetTable failure");
+                }
                 }
             }
             catch (Exception e)
