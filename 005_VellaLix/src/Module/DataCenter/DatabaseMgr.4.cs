@@ -525,7 +525,7 @@ namespace VellaLix.Module.DataCenter
                         var ps = new OleDbParameter[]
                         {
                             new OleDbParameter("@Key", "floor"),
-                            new OleDbParameter("@Value", "0")
+                            new OleDbParameter("@Value", floor.ToString())
                         };
                         odbc_queryCount.CommandText = insertSql;
                         odbc_queryCount.Parameters.AddRange(ps);
@@ -598,7 +598,7 @@ namespace VellaLix.Module.DataCenter
 
                 if (ret != null)
                 {
-                    floor = (long)ret;
+                    floor = Convert.ToInt64(ret);
                 }
             }
             catch (Exception ex)
@@ -676,7 +676,7 @@ namespace VellaLix.Module.DataCenter
                 }
 
                 // reset database for update table colums
-                if (hasNoAccountType)
+                if (hasNoAccountType && (parameters == null || parameters.Length == 0))
                 {
                     delTableByTableName(usersTableName);
                     createUsersTable();
