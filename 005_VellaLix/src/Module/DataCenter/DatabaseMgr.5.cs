@@ -591,6 +591,8 @@ namespace VellaLix.Module.DataCenter
                 {
                     ADODB.Connection conn = new ADODB.Connection();
                     conn.Open(connectionString, null, null, -1);
+                    try
+                    {
                     cat.ActiveConnection = conn;
 
                     Table tb = new Table();
@@ -604,7 +606,11 @@ namespace VellaLix.Module.DataCenter
                     tb.Keys.Append("FirstTablePrimaryKey", KeyTypeEnum.adKeyPrimary, col1, null, null);
 
                     cat.Tables.Append(tb);
-                    conn.Close();
+                    }
+                    finally
+                    {
+                        conn.Close();
+                    }
                 }
                 else
                 {
@@ -612,6 +618,7 @@ namespace VellaLix.Module.DataCenter
                     OleDbCommand comm = new OleDbCommand(myCommandString, GetOleDbConnection());
                     OleDbDataReader myReader = comm.ExecuteReader();
                     string dataType = myReader.GetDataTypeName(0);
+                    myReader.Close();
                     if (string.IsNullOrEmpty(dataType) || dataType != "DBTYPE_WLONGVARCHAR")
                     {
                         string alterTableString = "ALTER TABLE " + customerConfigTableName + " ALTER COLUMN customerConfig Text";
@@ -735,6 +742,8 @@ namespace VellaLix.Module.DataCenter
                 {
                     ADODB.Connection conn = new ADODB.Connection();
                     conn.Open(connectionString, null, null, -1);
+                    try
+                    {
                     cat.ActiveConnection = conn;
 
                     Table tb = new Table();
@@ -748,7 +757,11 @@ namespace VellaLix.Module.DataCenter
                     tb.Keys.Append("FirstTablePrimaryKey", KeyTypeEnum.adKeyPrimary, col1, null, null);
 
                     cat.Tables.Append(tb);
-                    conn.Close();
+                    }
+                    finally
+                    {
+                        conn.Close();
+                    }
 
 
                     DBAutoRecallInfo info = new DBAutoRecallInfo();
