@@ -232,6 +232,8 @@ namespace VellaLix.Module.DataCenter {
                     objTable.Columns.Append("commonString", ADOX.DataTypeEnum.adLongVarWChar, 0);
 
                     objADOXCatalog.Tables.Append(objTable);
+
+                    objConnection.Close();
                 }
             }
             catch (Exception e)
@@ -325,18 +327,22 @@ namespace VellaLix.Module.DataCenter {
                                            };
                 string strTableName = commonStringTableName;
                 string strSQL = "select * from " + strTableName + " where commonStringKey=@Key;";
-                OleDbCommand objCommand = new OleDbCommand(strSQL, GetOleDbConnection());
-                objCommand.Parameters.AddRange(sqlPara);
-                OleDbDataAdapter oleDA = new OleDbDataAdapter(objCommand);
-                DataSet dataSet = new DataSet();
-                oleDA.Fill(dataSet, strTableName);
-                DataRowCollection rows = dataSet.Tables[strTableName].Rows;
-                foreach (DataRow row in rows)
+                using (OleDbCommand objCommand = new OleDbCommand(strSQL, GetOleDbConnection()))
                 {
-                    DataColumnCollection columns = row.Table.Columns;
-                    if (columns.Contains("commonString"))
+                    objCommand.Parameters.AddRange(sqlPara);
+                    using (OleDbDataAdapter oleDA = new OleDbDataAdapter(objCommand))
                     {
-                        strJson = (string)row["commonString"];
+                        DataSet dataSet = new DataSet();
+                        oleDA.Fill(dataSet, strTableName);
+                        DataRowCollection rows = dataSet.Tables[strTableName].Rows;
+                        foreach (DataRow row in rows)
+                        {
+                            DataColumnCollection columns = row.Table.Columns;
+                            if (columns.Contains("commonString"))
+                            {
+                                strJson = (string)row["commonString"];
+                            }
+                        }
                     }
                 }
             }
