@@ -326,13 +326,14 @@ namespace VellaLix.Module.DataCenter {
 					dataCmd = new OleDbCommand(commandString, GetOleDbConnection());
 					dataCmd.Parameters.AddWithValue("@id", uniqueId);
 					result = dataCmd.ExecuteScalar();
-					if (result == null){
-						commandString = "insert into "+tableName+" ([id],[groupId]) values (@id,@groupId)";
+					if (result != null){
+						continue;
 					}
+					commandString = "insert into "+tableName+" ([id],[groupId]) values (@id,@groupId)";
 
 					dataCmd = new OleDbCommand(commandString, GetOleDbConnection());
 					dataCmd.Parameters.AddWithValue("@id", uniqueId);
-					dataCmd.Parameters.AddWithValue("@gourpId", groupId);
+					dataCmd.Parameters.AddWithValue("@gourpId", groupId ?? String.Empty);
 
 					int rowsAffected = dataCmd.ExecuteNonQuery();
 					if (rowsAffected <= 0) {
@@ -512,14 +513,14 @@ namespace VellaLix.Module.DataCenter {
 						commandString = "insert into "+tableName+" ([id],[userId], [name], [number], [url], [deviceType]) values (@id,@userId,@name,@number,@url,@deviceType)";
 					}
 					dataCmd = new OleDbCommand(commandString, GetOleDbConnection());
-					dataCmd.Parameters.AddWithValue("@id", info.id);
-					dataCmd.Parameters.AddWithValue("@userId", info.uId);
-					dataCmd.Parameters.AddWithValue("@name", info.name);
-					dataCmd.Parameters.AddWithValue("@number", info.number);
-					dataCmd.Parameters.AddWithValue("@url", info.url);
-					dataCmd.Parameters.AddWithValue("@deviceType", info.deviceType);
+					dataCmd.Parameters.AddWithValue("@id", info.id ?? String.Empty);
+					dataCmd.Parameters.AddWithValue("@userId", info.uId ?? String.Empty);
+					dataCmd.Parameters.AddWithValue("@name", info.name ?? String.Empty);
+					dataCmd.Parameters.AddWithValue("@number", info.number ?? String.Empty);
+					dataCmd.Parameters.AddWithValue("@url", info.url ?? String.Empty);
+					dataCmd.Parameters.AddWithValue("@deviceType", info.deviceType ?? String.Empty);
 					if (result != null) {
-						dataCmd.Parameters.AddWithValue("@whereId", info.id);
+						dataCmd.Parameters.AddWithValue("@whereId", info.id ?? String.Empty);
 					}
 
 					int rowsAffected = dataCmd.ExecuteNonQuery();
