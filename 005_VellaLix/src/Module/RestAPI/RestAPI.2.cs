@@ -26,8 +26,8 @@ namespace VellaLix.Module.RestAPI
                     log.Info("<--ep login resp info --> length :" + respString.Length);
                     loginResp = (LoginEPResponse)JsonUtil.toObject(respString, typeof(LoginEPResponse));
                     HttpRequest.TOKEN = loginResp != null ? loginResp.token : null;
-                    handleGalvelioRoomLoginSuccess(loginResp, result);
-                    mCallbacks.onRefreshTokenResult(HttpRequest.TOKEN, RestAPIResults.NoError);
+                    if (handleGalvelioRoomLoginSuccess(loginResp, result))
+                        mCallbacks.onRefreshTokenResult(HttpRequest.TOKEN, RestAPIResults.NoError);
                 }
                 catch (Exception e1)
                 {
@@ -42,7 +42,7 @@ namespace VellaLix.Module.RestAPI
             }
         }
 
-        private void handleGalvelioRoomLoginSuccess(LoginEPResponse loginResp, RestAPIResults result)
+        private bool handleGalvelioRoomLoginSuccess(LoginEPResponse loginResp, RestAPIResults result)
         {
             try
             {
@@ -82,11 +82,13 @@ namespace VellaLix.Module.RestAPI
                 getPortExpire();
                 getScheduledEvents(0L, 30);
                 getEnterpriseInfo();
+                return true;
             }
             catch (Exception e)
             {
                 log.Info("GalvelioRoomLoginSuccessHandle, exception:" + e.StackTrace);
                 mCallbacks.onRestLoginResult(null, RestAPIResults.ServerError);
+                return false;
             }
         }
 
@@ -195,7 +197,7 @@ namespace VellaLix.Module.RestAPI
             Uri restUri = null;
             if (startTime == 0)
             {
-                TimeSpan ts = System.DateTime.Now - System.DateTime.Parse("1970-1-1");
+                TimeSpan ts = System.DateTime.UtcNow - System.DateTime.Parse("1970-1-1");
                 restUri = mUris.getScheduledEvents((long)ts.TotalMilliseconds, days);
             }
             else
