@@ -433,7 +433,7 @@ namespace VellaLix.Module.RestAPI
 
             Uri uri = mUris.getValidatePwd();
             string msgBody = string.Empty;
-            if (!string.IsNullOrEmpty(scheduledEventId) && password?.Length < 1)
+            if (!string.IsNullOrEmpty(scheduledEventId) && string.IsNullOrEmpty(password))
             {
                 msgBody = Newtonsoft.Json.JsonConvert.SerializeObject(new
                 {
@@ -665,13 +665,16 @@ namespace VellaLix.Module.RestAPI
                 string buf = System.Text.Encoding.UTF8.GetString(httpResponse.Data);
                 chargeStorage = (ChargeStorage)JsonUtil.toObject(buf, typeof(ChargeStorage));
             }
-            else if (result != RestAPIResults.OKSuccess)
+            else if (result != RestAPIResults.OKSuccess && httpResponse != null && httpResponse.hasData())
             {
                 string buf = System.Text.Encoding.UTF8.GetString(httpResponse.Data);
                 log.Info("get developerMessage data is: " + buf);
                 var  errorChargeStorage = (RestAPIExecptionResponse)JsonUtil.toObject(buf, typeof(RestAPIExecptionResponse));
-                chargeStorage.owner = errorChargeStorage.developerMessage;
-                chargeStorage.APIExecption = errorChargeStorage;
+                if (errorChargeStorage != null)
+                {
+                    chargeStorage.owner = errorChargeStorage.developerMessage;
+                    chargeStorage.APIExecption = errorChargeStorage;
+                }
             }
             mCallbacks.onRestChargeStorageResult(chargeStorage, result);
         }
