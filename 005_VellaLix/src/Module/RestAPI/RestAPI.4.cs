@@ -226,7 +226,7 @@ namespace VellaLix.Module.RestAPI
         {
             RestAPIResults res = GetRestResponseStatusCode(httpResponse);
             log.Info($"handleendDynamicGroup res: {res}");
-            if (httpResponse.hasData())
+            if (res == RestAPIResults.NoError && httpResponse.hasData())
             {
                 string buf = Encoding.UTF8.GetString(httpResponse.Data);
                 log.Info($"handleendDynamicGroup: buf: {buf}");
@@ -399,6 +399,10 @@ namespace VellaLix.Module.RestAPI
             if (res == RestAPIResults.NoError)
             {
                 mCallbacks.onRestUploadProfilePictureResult(res, Encoding.UTF8.GetString(response.Data));
+            }
+            else
+            {
+                mCallbacks.onRestUploadProfilePictureResult(res, string.Empty);
             }
         }
         private void handleBindEmailResponse(HttpResponse httpResponse)
