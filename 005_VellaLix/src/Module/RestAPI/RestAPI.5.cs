@@ -272,9 +272,9 @@ namespace VellaLix.Module.RestAPI
             }
             else
             {
-                string buf = Encoding.UTF8.GetString(httpResponse.Data);
+                string buf = httpResponse != null && httpResponse.hasData() ? Encoding.UTF8.GetString(httpResponse.Data) : string.Empty;
                 log.Info("handleThirdPlatform response error:" + buf);
-                mCallbacks.onRestThirdPlatformResult(null, RestAPIResults.NoError);
+                mCallbacks.onRestThirdPlatformResult(null, result == RestAPIResults.NoError ? RestAPIResults.ServerError : result);
             }
         }
 
@@ -703,7 +703,7 @@ namespace VellaLix.Module.RestAPI
                         // Removes every "+digits-" run from the phone number; for example,
                         // "+1-5550100" becomes "5550100". The result becomes the account and, with
                         // "Win" appended, the model saved in mUris.
-                        string model = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone, @"\+[0-9]{1,}-", "");
+                        string model = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone ?? string.Empty, @"\+[0-9]{1,}-", "");
                         loginRequest.account = model;
                         loginRequest.model = model + "Win";
                         /*save model*/
@@ -737,14 +737,17 @@ namespace VellaLix.Module.RestAPI
         }
 
         /// <summary>
-        /// Builds qrLoginRequest once and reuses it on later calls. The token and other fields are
-        /// read only at that first build, so a token stored later by GetLoginQRInfo is not copied
-        /// into an existing request.
+        /// Builds qrLoginRequest once and reuses it on later calls. The other fields are read only
+        /// at that first build, while the token is copied from mUris on every call, so a token
+        /// stored later by GetLoginQRInfo reaches an existing request.
         /// </summary>
         private void PrepareQRLoginRequest()
         {
             if (qrLoginRequest != null)
+            {
+                qrLoginRequest.token = mUris.QRloginToken;
                 return;
+            }
             lock (this)
             {
                 qrLoginRequest = new QrCodeLoginRequest();
@@ -828,7 +831,7 @@ namespace VellaLix.Module.RestAPI
 
                         log.Info("mUserProfile.cellPhone: " + LogUtil.Base64Log(mUserProfile?.cellPhone ?? ""));
 
-                        string model = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone, @"\+[0-9]{1,}-", "");
+                        string model = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone ?? string.Empty, @"\+[0-9]{1,}-", "");
                         // loginRequest can still be null on this path, because neither QRlogin nor
                         // the third-party login has to have run first, so it is built on demand
                         // before its account and model are set.
