@@ -77,7 +77,7 @@ namespace VellaLix.Module.RestAPI
             log.Info(string.Format("handleEnterpriseDomainResponse result:{0}",result));
             // The body is decoded before the status check so the failure branch can also write it
             // to the log.
-            string buf = System.Text.Encoding.UTF8.GetString(httpResponse.Data);
+            string buf = httpResponse != null && httpResponse.hasData() ? System.Text.Encoding.UTF8.GetString(httpResponse.Data) : string.Empty;
             if (result == RestAPIResults.NoError && httpResponse.hasData())
             {
                 // On success the callback receives the undecoded JSON text, and the receiver does
@@ -86,9 +86,8 @@ namespace VellaLix.Module.RestAPI
             }
             else {
                 log.Info("handleEnterpriseDomainResponse response error:" + buf);
-                // On failure the receiver gets a null string together with RestAPIResults.NoError.
-                // Only the null first argument separates this case from a successful reply.
-                mCallbacks.onEnterpriseDomainResponse(null , RestAPIResults.NoError);
+                // On failure the receiver gets a null string together with the mapped status.
+                mCallbacks.onEnterpriseDomainResponse(null , result);
             }
         }
 
@@ -664,9 +663,8 @@ namespace VellaLix.Module.RestAPI
                         log.Info("mUserProfile.cellPhone: " + VellaLix.Utils.LogUtil.Base64Log(mUserProfile?.cellPhone ?? ""));
                         // Removes each part made of a plus sign, digits and a hyphen, so a
                         // cellPhone of "+44-12345" becomes "12345". A number without such a part
-                        // is kept as it is. A null cellPhone makes Regex.Replace throw, and the
-                        // catch turns that into ServerError.
-                        string account = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone, @"\+[0-9]{1,}-", "");
+                        // is kept as it is. A null cellPhone is treated as an empty one.
+                        string account = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone ?? string.Empty, @"\+[0-9]{1,}-", "");
                         //获取电话号码，加Win后缀
                         if (loginRequest == null)
                         {
@@ -718,7 +716,7 @@ namespace VellaLix.Module.RestAPI
             log.Info("handleEduCreateLiveResponse res: " + result.ToString());
             LiveInfoResponse liveInfoResponse = null;
             ErrorResponse errorResp = null;
-            // The callback is raised inside each try. A NoError reply passes a LiveInfoResponse,
+            // The callback is raised after each try. A NoError reply passes a LiveInfoResponse,
             // and any other status passes an ErrorResponse with that status.
             if (result == RestAPIResults.NoError)
             {
@@ -727,13 +725,13 @@ namespace VellaLix.Module.RestAPI
                     string buf = System.Text.Encoding.UTF8.GetString(httpResponse.Data);
                     log.Info("---EduCreateLive--- response:" + LogUtil.Base64Log(buf));
                     liveInfoResponse = (LiveInfoResponse)VellaLix.Utils.Common.JsonUtil.toObject(buf, typeof(LiveInfoResponse));
-                    mCallbacks.onRestEduCreateLiveResult(liveInfoResponse, result);
                 }
                 catch (Exception e)
                 {
                     log.Info("handleEduCreateLiveResponse, JsonUtil.toObject exception:" + e.StackTrace);
                     result = RestAPIResults.ServerError;
                 }
+                mCallbacks.onRestEduCreateLiveResult(liveInfoResponse, result);
             }
             else
             {
@@ -742,13 +740,13 @@ namespace VellaLix.Module.RestAPI
                     string buf = System.Text.Encoding.UTF8.GetString(httpResponse.Data);
                     log.Info("---EduCreateLive---  servererror response:" + LogUtil.Base64Log(buf));
                     errorResp = (ErrorResponse)VellaLix.Utils.Common.JsonUtil.toObject(buf, typeof(ErrorResponse));
-                    mCallbacks.onRestEduCreateLiveResult(errorResp, result);
                 }
                 catch (Exception e)
                 {
                     log.Info("handleEduCreateLiveResponse, JsonUtil.toObject exception:" + e.StackTrace);
                     result = RestAPIResults.ServerError;
                 }
+                mCallbacks.onRestEduCreateLiveResult(errorResp, result);
             }
 
         }
