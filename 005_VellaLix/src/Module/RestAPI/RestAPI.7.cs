@@ -106,10 +106,20 @@ namespace VellaLix.Module.RestAPI
         private void handleAddPairedMemberResponse(HttpResponse httpResponse)
         {
             RestAPIResults result = GetRestResponseStatusCode(httpResponse);
-            string text = Encoding.UTF8.GetString(httpResponse.Data);
-            EduResponse response = (EduResponse)JsonUtil.toObject(text, typeof(EduResponse));
-            if (200 != response.errorCode)
-                result = RestAPIResults.ServerError;
+            string text = null;
+            try
+            {
+                text = Encoding.UTF8.GetString(httpResponse.Data);
+                EduResponse response = (EduResponse)JsonUtil.toObject(text, typeof(EduResponse));
+                if (200 != response.errorCode)
+                    result = RestAPIResults.ServerError;
+            }
+            catch (Exception ex)
+            {
+                log.Info("handleAddPairedMemberResponse exception:" + ex.Message);
+                if (result == RestAPIResults.NoError)
+                    result = RestAPIResults.ServerError;
+            }
             log.Info("handleAddPairedMemberResponse : " + result);
             if (result != RestAPIResults.NoError)
                 log.Error(text);
@@ -181,10 +191,20 @@ namespace VellaLix.Module.RestAPI
         {
             RestAPIResults result = GetRestResponseStatusCode(httpResponse);
 
-            string text = Encoding.UTF8.GetString(httpResponse.Data);
-            EduResponse response = (EduResponse)JsonUtil.toObject(text, typeof(EduResponse));
-            if (200 != response.errorCode)
-                result = RestAPIResults.ServerError;
+            string text = null;
+            try
+            {
+                text = Encoding.UTF8.GetString(httpResponse.Data);
+                EduResponse response = (EduResponse)JsonUtil.toObject(text, typeof(EduResponse));
+                if (200 != response.errorCode)
+                    result = RestAPIResults.ServerError;
+            }
+            catch (Exception ex)
+            {
+                log.Info("handleInvite2ClassResponse exception:" + ex.Message);
+                if (result == RestAPIResults.NoError)
+                    result = RestAPIResults.ServerError;
+            }
             log.Info("handleInvite2ClassResponse : " + result);
             if (result != RestAPIResults.NoError)
                 log.Error(text);
@@ -279,11 +299,12 @@ namespace VellaLix.Module.RestAPI
         {
             if (e != null)
             {
-                String buf = Encoding.UTF8.GetString(e.Result);
-                log.Info("handleUploadCameraUpgradeFile res: " + buf);
+                bool ok = e.Error == null && !e.Cancelled;
+                String buf = ok ? Encoding.UTF8.GetString(e.Result) : string.Empty;
+                log.Info("handleUploadCameraUpgradeFile res: " + (ok ? buf : e.Error?.Message));
                 try
                 {
-                    mCallbacks.onRestUploadCameraUpgradeFile(RestAPIResults.NoError, buf);
+                    mCallbacks.onRestUploadCameraUpgradeFile(ok ? RestAPIResults.NoError : RestAPIResults.ServerError, buf);
                 }
                 catch (Exception ex)
                 {
@@ -448,7 +469,7 @@ namespace VellaLix.Module.RestAPI
 
         private string GetTimeStamp()
         {
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
 
         public void restGetAnonymousVerficationCode(string cellphone, bool annoymous=false)
