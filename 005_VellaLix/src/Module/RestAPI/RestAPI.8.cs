@@ -394,7 +394,7 @@ namespace VellaLix.Module.RestAPI
                 HttpRequest.ServerSignatureInfo = null;
             }
 
-            log.Info("---handleServerSignatureInfo--- ServerSignatureInfo=" + Encoding.UTF8.GetString(response?.Data));
+            log.Info("---handleServerSignatureInfo--- ServerSignatureInfo=" + (response?.Data != null ? Encoding.UTF8.GetString(response.Data) : string.Empty));
         }
     }
 }
