@@ -284,9 +284,9 @@ namespace VellaLix.Module.RestAPI
             {
                 System.Management.SelectQuery query = new System.Management.SelectQuery(
                         "select Name,MaxClockSpeed,NumberOfCores,NumberOfLogicalProcessors from Win32_Processor  ");
-                System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(query);
-
-                foreach (System.Management.ManagementObject mo in searcher.Get())
+                using (System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(query))
+                using (System.Management.ManagementObjectCollection results = searcher.Get())
+                foreach (System.Management.ManagementObject mo in results)
                 {
                     CPU_Name = mo.Properties["Name"].Value.ToString();
                     CPU_MaxClockSpeed = int.Parse(mo.Properties["MaxClockSpeed"].Value.ToString());
