@@ -657,8 +657,13 @@ namespace VellaLix.Module.RestAPI
                     catch (Exception e)
                     {
                         log.Error(e.ToString());
+                        mCallbacks.onRestGetDefaultSite(null, RestAPIResults.ServerError);
                     }
 
+                }
+                else
+                {
+                    mCallbacks.onRestGetDefaultSite(null, restResponseStatus);
                 }
             }, 3);
         }
@@ -687,8 +692,13 @@ namespace VellaLix.Module.RestAPI
                     catch (Exception e)
                     {
                         log.Error(e.ToString());
+                        mCallbacks.onRestGetMeetingNum(null, RestAPIResults.ServerError);
                     }
 
+                }
+                else
+                {
+                    mCallbacks.onRestGetMeetingNum(null, restResponseStatus);
                 }
             }, 3);
         }
