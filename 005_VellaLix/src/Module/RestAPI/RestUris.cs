@@ -986,7 +986,7 @@ namespace VellaLix.Module.RestAPI
         public Uri getSDKUser(string extId, string displayName, string extUserId)
         {
             string path = "/api/rest/v3/en/sdk/user?extId={0}&displayName={1}";
-            string extra = string.Format(path, extId, displayName);
+            string extra = string.Format(path, extId, System.Web.HttpUtility.UrlEncode(displayName));
             if (extUserId != null && extUserId.Length > 0)
             {
                 extra += "&externalUserId=" + extUserId;
@@ -1273,7 +1273,7 @@ namespace VellaLix.Module.RestAPI
             }
             else
             {
-                return string.Format(mServer + "/live/liveVideo/nemo?securityKey={0}", mSecureKey);
+                return httpUri(mServer, "/live/liveVideo/nemo", string.Format("securityKey={0}", mSecureKey)).ToString();
             }
         }
 
@@ -1505,7 +1505,7 @@ namespace VellaLix.Module.RestAPI
 
         public Uri getMemberByParamUrl(string securityKey, string enterpriseId, string condition, int pageSize)
         {
-            string path = string.Format(mApiRestV3Prefix + "contact/getAllLimitByEnterpriseId?e?enterpriseId={0}&securityKey={1}&showParentPath=true&param={3}&page=0&size={2}", enterpriseId, securityKey, pageSize, condition);
+            string path = string.Format(mApiRestV3Prefix + "contact/getAllLimitByEnterpriseId?enterpriseId={0}&securityKey={1}&showParentPath=true&param={3}&page=0&size={2}", enterpriseId, securityKey, pageSize, System.Web.HttpUtility.UrlEncode(condition));
             return httpUri(mServer, path);
         }
 
