@@ -31,8 +31,12 @@ namespace VellaLix.Module.WebSocket
                         string[] sizeArray = item.prop.Split('x');
                         if (sizeArray.Length >= 2)
                         {
-                            int.TryParse(sizeArray[0], out width);
-                            int.TryParse(sizeArray[1], out height);
+                            int parsedWidth, parsedHeight;
+                            if (int.TryParse(sizeArray[0], out parsedWidth) && int.TryParse(sizeArray[1], out parsedHeight))
+                            {
+                                width = parsedWidth;
+                                height = parsedHeight;
+                            }
                             break;
                         }
                     }
