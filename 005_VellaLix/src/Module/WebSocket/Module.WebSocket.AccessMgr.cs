@@ -186,11 +186,11 @@ namespace VellaLix.Module.WebSocket
 
         private string GetMacAddress(string ip)
         {
-            ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
-            ManagementObjectCollection moc = mc.GetInstances();
-
+            using (ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration"))
+            using (ManagementObjectCollection moc = mc.GetInstances())
             foreach (ManagementObject mo in moc)
             {
+                using (mo)
                 if ((bool)mo["IPEnabled"] == true)
                 {
                     string[] addresses = (string[])mo["IPAddress"];
