@@ -58,7 +58,14 @@ namespace VellaLix.Module.WebSocket
                 string[] sizeArray = prop.Split('x');
                 if (sizeArray.Length >= 2)
                 {
-                    isParsed = int.TryParse(sizeArray[0], out width) && int.TryParse(sizeArray[1], out height);
+                    int parsedWidth;
+                    int parsedHeight;
+                    if (int.TryParse(sizeArray[0], out parsedWidth) && int.TryParse(sizeArray[1], out parsedHeight))
+                    {
+                        width = parsedWidth;
+                        height = parsedHeight;
+                        isParsed = true;
+                    }
                 }
             }
             return isParsed;
