@@ -239,6 +239,7 @@ namespace VellaLix.Module.WebSocket
         private void InitPingTimer()
         {
             logger.Info("InitPingTimer");
+            StopAutoPing();
             double kInterval = 30000;
 
             pingTimer = new System.Timers.Timer { Interval = kInterval, AutoReset = true, Enabled=true };
@@ -279,7 +280,9 @@ namespace VellaLix.Module.WebSocket
                     mProxyHost = host;
                     mProxyPort = port;
                     mProxyRecvBufferSize = recvBufferSize;
+                    bool needRecovery = mNeedWSRecovery;
                     wsDisconnect(WSError.E_NOERROR, "proxy changed");
+                    mNeedWSRecovery = needRecovery;
                     wsConnect();
                 }
             });
@@ -348,8 +351,8 @@ namespace VellaLix.Module.WebSocket
                                      "                                            AND NOT PNPDeviceID LIKE 'ROOT\\\\%'");
             try
             {
-                var searcher = new System.Management.ManagementObjectSearcher(query);
-                var items = searcher.Get();
+                using (var searcher = new System.Management.ManagementObjectSearcher(query))
+                using (var items = searcher.Get())
                 foreach (System.Management.ManagementBaseObject item in items)
                 {
                     var adapter = new Dictionary<string, string>();
