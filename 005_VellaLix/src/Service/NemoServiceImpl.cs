@@ -515,7 +515,7 @@ namespace VellaLix.Service
 
         public void ShowLocalPreviewMuteIcon(VideoCaptureOrdinalManaged ordinal, bool bShowMuteIcon)
         {
-            mNativeMedia.ShowLocalPreviewMuteIcon(VideoCaptureOrdinalManaged.VCO_MASTER, bShowMuteIcon);
+            mNativeMedia.ShowLocalPreviewMuteIcon(ordinal, bShowMuteIcon);
         }
 
         public void SetAudioSpeakerPosition(string position)
@@ -2419,9 +2419,17 @@ namespace VellaLix.Service
                     video.viewHandle = info.layoutInfos[i].layoutUIResources.viewId;
                     if (mWinDeviceType == WinDeviceType.PC_CLIENT)
                     {
-                        byte[] byteName = Convert.FromBase64String(info.layoutInfos[i].remoteName);
-                        UTF8Encoding utf = new UTF8Encoding(false);
-                        video.displayName = utf.GetString(byteName);
+                        try
+                        {
+                            string b64Name = info.layoutInfos[i].remoteName.Trim();
+                            byte[] byteName = Convert.FromBase64String(b64Name.PadRight((b64Name.Length + 3) / 4 * 4, '='));
+                            UTF8Encoding utf = new UTF8Encoding(false);
+                            video.displayName = utf.GetString(byteName);
+                        }
+                        catch (FormatException)
+                        {
+                            video.displayName = info.layoutInfos[i].remoteName;
+                        }
                     }
                     else
                     {
@@ -2455,9 +2463,17 @@ namespace VellaLix.Service
                     video.viewHandle = info.layoutInfos[i].uiResource.viewId;
                     if (mWinDeviceType == WinDeviceType.PC_CLIENT)
                     {
-                        byte[] byteName = Convert.FromBase64String(info.layoutInfos[i].remoteName);
-                        UTF8Encoding utf = new UTF8Encoding(false);
-                        video.displayName = utf.GetString(byteName);
+                        try
+                        {
+                            string b64Name = info.layoutInfos[i].remoteName.Trim();
+                            byte[] byteName = Convert.FromBase64String(b64Name.PadRight((b64Name.Length + 3) / 4 * 4, '='));
+                            UTF8Encoding utf = new UTF8Encoding(false);
+                            video.displayName = utf.GetString(byteName);
+                        }
+                        catch (FormatException)
+                        {
+                            video.displayName = info.layoutInfos[i].remoteName;
+                        }
                     }
                     else
                     {
@@ -3363,7 +3379,7 @@ namespace VellaLix.Service
 
         public void dbClearAllCallRecordInfo(bool waitDone = false)
 		{
-			mDbMgr.clearAllCallRecordInfo(false);
+			mDbMgr.clearAllCallRecordInfo(waitDone);
 		}
 
 		public void dbUpdateAppSettings(DBAppSettingsInfo appSettingsInfo)
