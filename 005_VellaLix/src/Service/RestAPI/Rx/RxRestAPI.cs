@@ -104,7 +104,7 @@ namespace VellaLix.Service.RestAPI.Rx
 
             var result = new RxHttpResult { Code = GetRestResponseStatusCode(resp) };
             Log.Info(string.Format("ToRxHttpResult, server code: {0}", result.Code));
-            string serverData = Encoding.UTF8.GetString(resp.Data);
+            string serverData = resp.Data != null ? Encoding.UTF8.GetString(resp.Data) : "";
             Log.Info("ToRxHttpResult, server data: " + LogUtil.Base64Log(serverData));
             return result;
         }
@@ -124,6 +124,7 @@ namespace VellaLix.Service.RestAPI.Rx
                 else
                 {
                     observer.OnNext(result);
+                    observer.OnCompleted();
                 }
                 return Disposable.Empty;
             }).TakeUntil(takeUntilLogout);
@@ -149,6 +150,7 @@ namespace VellaLix.Service.RestAPI.Rx
                 else
                 {
                     observer.OnNext(result);
+                    observer.OnCompleted();
                 }
                 return Disposable.Empty;
             }).TakeUntil(takeUntilLogout);
@@ -167,6 +169,7 @@ namespace VellaLix.Service.RestAPI.Rx
                 else
                 {
                     observer.OnNext(result);
+                    observer.OnCompleted();
                 }
                 return Disposable.Empty;
             }).TakeUntil(takeUntilLogout);
