@@ -7,7 +7,7 @@ namespace VellaLix.Service.Types
         public int mCameraZoomPos = 0; // 相机远近聚焦方向偏移
         public string mCurPosImageCapturePath = string.Empty; // 预索引位置截图文件存储位置
 
-        public string ToString()
+        public override string ToString()
         {
 
             return "DBCameraPresetInfo, Pan:" + mCameraPanPos + ", Tilt: " + mCameraTiltPos + ", zoom: " + mCameraZoomPos;
