@@ -35,7 +35,7 @@ namespace VellaLix.Service.WebSocket
             Log.Info("onConfCtrlMessage, msg: " + message.Base64Log());
             JObject jMsg = JObject.Parse(message);
 
-            string key = jMsg.GetValue("key").ToString();
+            string key = jMsg.GetValue("key")?.ToString();
             if (string.IsNullOrEmpty(key))
             {
                 Log.Warn("receive message is null or key is empty");
@@ -45,7 +45,7 @@ namespace VellaLix.Service.WebSocket
             {
                 Delegate action = mNotificationActions[key];
                 Type t = action.Method.GetParameters()[0].ParameterType;
-                object objMsg = JsonUtil.toObject(jMsg.GetValue("value").ToString(), t);
+                object objMsg = JsonUtil.toObject(jMsg.GetValue("value")?.ToString(), t);
                 if (objMsg == null)
                 {
                     Log.Info("json convert object error");
