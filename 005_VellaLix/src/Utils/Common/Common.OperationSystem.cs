@@ -42,6 +42,7 @@ namespace VellaLix.Utils.Common
                     process.StartInfo.Arguments = parameter;
                 }
                 process.Start();
+                process.BeginErrorReadLine();
                 if (cmd == "cmd.exe" && parameter.Length > 0)
                 {
                     process.StandardInput.WriteLine(parameter + " &exit");
