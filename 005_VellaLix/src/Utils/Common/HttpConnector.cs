@@ -396,7 +396,7 @@ namespace VellaLix.Utils.Common
                     }
                 }
                 webResponse = (HttpWebResponse)webRequest.GetResponse(); ;
-                HandleWebResponse(ref request, ref httpResp, ref requestStream, ref webResponse);
+                HandleWebResponse(ref request, ref httpResp, ref responseStream, ref webResponse);
             }
             catch (WebException ex)
             {
@@ -417,6 +417,7 @@ namespace VellaLix.Utils.Common
                     try
                     {
                         webResponse = (HttpWebResponse)webRequest.GetResponse();
+                        HandleWebResponse(ref request, ref httpResp, ref responseStream, ref webResponse);
                     }
                     catch (WebException e)
                     {
@@ -436,7 +437,7 @@ namespace VellaLix.Utils.Common
             }
             catch (Exception e)
             {
-                log.Error(e.StackTrace);
+                log.Error("connect, failed to invoke uri:" + LogUtil.Base64Log(request.Uri?.ToString()) + ", exception=" + e.ToString());
             }
             finally
             {
@@ -588,7 +589,7 @@ namespace VellaLix.Utils.Common
 
                 log.Info($"ping ip:{strIp},status:{reply?.Status},RoundtripTime:{reply?.RoundtripTime}");
 
-                return true;
+                return reply != null && reply.Status == IPStatus.Success;
             }
             catch
             {
