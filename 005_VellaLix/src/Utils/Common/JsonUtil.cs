@@ -88,7 +88,8 @@ namespace VellaLix.Utils.Common
             }
             catch (Exception e)
             {
-                mLogger.Debug(e.StackTrace);
+                mLogger.Error("toJson2 type:" + obj?.GetType().Name, e);
+                return null;
             }			
             
             return jsonData;
