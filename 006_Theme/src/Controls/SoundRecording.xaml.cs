@@ -284,6 +284,7 @@ namespace Theme.Controls
 		private WaveOut mWaveOut;
 		private AudioFileReader mAudioReader;
 		private Timer PlayTimer;
+		private readonly object playTimerLock = new object();
 		/// <summary>
 		/// Recorded length saved when playback starts, so Time can count from zero and be restored
 		/// when playback ends.
@@ -549,7 +550,11 @@ namespace Theme.Controls
 				mAudioReader = null;
 				PlayTimer?.Stop();
 				PlayTimer?.Dispose();
-				PlayTimer = null;
+				lock (playTimerLock)
+				{
+					PlayTimer = null;
+				}
+
 				Time = AudioTimeLength;
 			}
 			else
@@ -568,7 +573,19 @@ namespace Theme.Controls
 				Time = TimeSpan.FromSeconds(0);
 				mWaveOut = new WaveOut { DeviceNumber = speaker.Index };
 				mWaveOut.PlaybackStopped += MWaveOut_PlaybackStopped;
-				mAudioReader = new AudioFileReader(AudioFilePath);
+				try
+				{
+					mAudioReader = new AudioFileReader(AudioFilePath);
+				}
+				catch (Exception ex)
+				{
+					mWaveOut.Dispose();
+					mWaveOut = null;
+					Time = AudioTimeLength;
+					Message = ex.Message;
+					return;
+				}
+
 				mWaveOut.Init(mAudioReader);
 				// Each one-second tick adds a second, so the counter follows the elapsed time only
 				// approximately.
@@ -585,7 +602,15 @@ namespace Theme.Controls
 
 		private void PlayTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			Time = Time.Add(TimeSpan.FromSeconds(1));
+			lock (playTimerLock)
+			{
+				if (sender != PlayTimer)
+				{
+					return;
+				}
+
+				Time = Time.Add(TimeSpan.FromSeconds(1));
+			}
 		}
 
 		/// <summary>
@@ -603,7 +628,11 @@ namespace Theme.Controls
 			mAudioReader = null;
 			PlayTimer?.Stop();
 			PlayTimer?.Dispose();
-			PlayTimer = null;
+			lock (playTimerLock)
+			{
+				PlayTimer = null;
+			}
+
 			Time = AudioTimeLength;
 		}
 	}
