@@ -83,7 +83,7 @@ namespace Theme.Controls
 
 		private void Redrawing()
 		{
-			var text = new System.Windows.Media.FormattedText(Text, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
+			var text = new System.Windows.Media.FormattedText(Text ?? string.Empty, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight,
 				new System.Windows.Media.Typeface(FontFamily, FontStyle, FontWeight, FontStretch), FontSize, Foreground, System.Windows.Media.VisualTreeHelper.GetDpi(this).PixelsPerDip);
 			// Building at the origin places the text's top-left corner at (0, 0) in the geometry's
 			// coordinates.
