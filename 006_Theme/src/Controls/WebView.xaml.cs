@@ -74,6 +74,7 @@ namespace Theme.Controls
                             await WebView2.EnsureCoreWebView2Async(WebView2Environment);
                         }
                     }
+                    await WebView2.EnsureCoreWebView2Async();
                     WebView2.CoreWebView2.Navigate(address);
                 }
                 catch (Exception ex)
