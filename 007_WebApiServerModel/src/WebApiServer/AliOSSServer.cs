@@ -113,6 +113,7 @@ namespace WebApiServer
                 catch (Exception ex)
                 {
                     LogUtility.Error("下载OSS文件失败", ex);
+                    throw;
                 }
             });
         }
