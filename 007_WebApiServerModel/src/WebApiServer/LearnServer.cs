@@ -24,7 +24,7 @@ namespace WebApiServer
                 {
                     return null;
                 }
-                return await GetJson<Response<string>>($"back/file/getMd5?ossPath={url}");
+                return await GetJson<Response<string>>($"back/file/getMd5?ossPath={Uri.EscapeDataString(url)}");
             }
             catch (WebException ex)
             {
@@ -759,7 +759,7 @@ namespace WebApiServer
                         {
                             response.data = new Dictionary<string, List<TeacherLesson>>();
                         }
-                        foreach (var kv1 in response1.data)
+                        foreach (var kv1 in response1.data ?? Enumerable.Empty<KeyValuePair<string, List<TeacherLesson>>>())
                         {
                             if (response.data.ContainsKey(kv1.Key))
                             {
@@ -772,7 +772,7 @@ namespace WebApiServer
                         }
                     }
 
-                    foreach (var kv in response.data)
+                    foreach (var kv in response.data ?? Enumerable.Empty<KeyValuePair<string, List<TeacherLesson>>>())
                     {
                         var list = kv.Value.OrderBy(p => p.startTime).ToList();
                         kv.Value.Clear();
@@ -822,7 +822,7 @@ namespace WebApiServer
                         {
                             response.data = new Dictionary<string, List<TeacherLesson>>();
                         }
-                        foreach (var kv1 in response1.data)
+                        foreach (var kv1 in response1.data ?? Enumerable.Empty<KeyValuePair<string, List<TeacherLesson>>>())
                         {
                             if (response.data.ContainsKey(kv1.Key))
                             {
