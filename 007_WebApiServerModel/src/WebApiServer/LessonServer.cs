@@ -191,7 +191,7 @@ namespace WebApiServer
                 var parameters = new Dictionary<string, string>
                 {
                     {"clientId", clientId },
-                    {"topic " , topic },
+                    {"topic" , topic },
                 };
 
                 return await GetJson<Response<MQTTInfo>>(url, customerApi1, parameters);
