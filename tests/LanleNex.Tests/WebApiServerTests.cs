@@ -35,18 +35,26 @@ namespace LanleNex.Tests
         [Fact]
         public async Task SignInRulesRefuseAnAccountWithoutTheStudentRoleOrWhenTheRoleIsNotSet()
         {
+            LoginServer.Sessions = null;
             using (var server = new LocalServer(c => (200, LoginAnswer("42"))))
             {
                 var result = await LoginServer.Server.Login(new SessionsRequest { account = "teacher" });
                 Assert.Equal(403, result.code);
                 Assert.Equal("StrNoRole", result.msg);
                 Assert.Single(server.Calls);
+                Assert.Null(LoginServer.Sessions);
             }
             using (new LocalServer(c => (200, c.Method == "POST" ? LoginAnswer(StudentRole) : "{\"code\":0}")))
             {
                 var result = await LoginServer.Server.Login(new SessionsRequest { account = "amy" });
                 Assert.Equal(500, result.code);
                 Assert.Equal("StrSysServerError", result.msg);
+                Assert.Null(LoginServer.Sessions);
+            }
+            using (new LocalServer(c => c.Method == "POST" ? (200, LoginAnswer(StudentRole)) : (500, "down")))
+            {
+                Assert.Equal(500, (await LoginServer.Server.Login(new SessionsRequest { account = "amy" })).code);
+                Assert.Null(LoginServer.Sessions);
             }
         }
 

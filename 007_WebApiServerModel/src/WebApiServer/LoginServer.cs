@@ -58,11 +58,12 @@ namespace WebApiServer
 
         //获取国家、区域
         static Response<List<LetterRegion>> LetterRegions;
+        static string LetterRegionsLanguage;
         public async Task<Response<List<LetterRegion>>> GetRegions(string language)
         {
             try
             {
-                if (LetterRegions != null)
+                if (LetterRegions != null && LetterRegionsLanguage == language)
                 {
                     return LetterRegions;
                 }
@@ -74,6 +75,7 @@ namespace WebApiServer
                 if (result != null && result.code == 1 && result.data != null && result.data.Count > 0)
                 {
                     LetterRegions = result;
+                    LetterRegionsLanguage = language;
                 }
 
                 return result;
@@ -217,7 +219,6 @@ namespace WebApiServer
                 var response = await PostJson<Response<LoginSessions>>("sessions", sessions);
                 if (response != null && response.data != null && response.code == 1)
                 {
-                    Sessions = response.data;
                     if (response.data.role_list.Exists(p => p.id == StudentRoleId))
                     {
                         var request = new PutRoleRequest
@@ -235,6 +236,10 @@ namespace WebApiServer
                     else
                     {
                         response = new Response<LoginSessions> { code = 403, msg = "StrNoRole" };
+                    }
+                    if (response.code == 1)
+                    {
+                        Sessions = response.data;
                     }
                 }
                 else if (response == null)
@@ -356,7 +361,6 @@ namespace WebApiServer
                 var response = await PostJson<Response<LoginSessions>>("sessions", sessions);
                 if (response != null && response.data != null && response.code == 1)
                 {
-                    Sessions = response.data;
                     var role = response.data.role_list.FirstOrDefault(p => TeacherRoleIds.Contains(p.id));
                     if (role != null)
                     {
@@ -375,6 +379,10 @@ namespace WebApiServer
                     else
                     {
                         response = new Response<LoginSessions> { code = 403, msg = "StrNoRole" };
+                    }
+                    if (response.code == 1)
+                    {
+                        Sessions = response.data;
                     }
                 }
                 return response;
