@@ -689,12 +689,14 @@ namespace PELDAREL
             {
                 StopSpeaker();
                 SDK.ChooseDev(SDKMediaDevType.AudioPlayback, SDKCameraOrdinal.CAMERA_PRIMARY_2, si);
+                SpeakerId = si;
                 StartSpeaker();
             }
             if (!String.IsNullOrEmpty(ai) && !ai.Equals(AudioId))
             {
                 StopMicrophone();
                 SDK.ChooseDev(SDKMediaDevType.AudioCapture, SDKCameraOrdinal.CAMERA_PRIMARY_2, ai);
+                AudioId = ai;
                 StartMicrophone();
             }
             LogUtility.Info($"设置设备，麦克风：{ai}；扬声器：{si}");
@@ -745,6 +747,7 @@ namespace PELDAREL
             else if (state == SDKShareState.IDLE)
             {
                 SDK.StopScreenCapture();
+                IsCapturing = false;
             }
             else if (state == SDKShareState.NO_BW)
             {
