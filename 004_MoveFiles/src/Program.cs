@@ -25,11 +25,11 @@ namespace MoveFiles
         private static void KillProcess(string processName)
         {
             var processArray = Process.GetProcessesByName(processName);
-            foreach (var elroLinProcess in processArray)
+            foreach (var process in processArray)
             {
                 try
                 {
-                    elroLinProcess.CloseMainWindow();
+                    process.CloseMainWindow();
                 }
                 catch
                 {
@@ -38,11 +38,11 @@ namespace MoveFiles
             }
 
             processArray = Process.GetProcessesByName(processName);
-            foreach (var elroLinProcess in processArray)
+            foreach (var process in processArray)
             {
                 try
                 {
-                    elroLinProcess.Kill();
+                    process.Kill();
                 }
                 catch
                 {
