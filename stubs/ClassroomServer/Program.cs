@@ -1,6 +1,6 @@
 // Stand-in for the class platform's backend (not served here): a plain server that keeps its state in memory, not a rebuild.
-// On 127.0.0.1 it answers over HTTP (port = last argument, default 5080) the REST calls of 007's LoginServer, LessonServer,
-// LearnServer and NetworkServer (each base URL's path kept, as QUAVODEX_SERVER does), the conference-cloud calls 005's RestAPI
+// On 127.0.0.1 it answers over HTTP (port = last argument, default 5080) the REST calls of WebApiServerModel's LoginServer, LessonServer,
+// LearnServer and NetworkServer (each base URL's path kept, as QUAVODEX_SERVER does), the conference-cloud calls VellaLix's RestAPI
 // makes on the SDK's login path, an OSS-like store (PUT/GET/HEAD /<bucket>/<key>, misses read from files/) and the update
 // manifest (QuavoDex.xml). lessons.json beside it gives a week of lessons relative to the current week. Signalling.cs relays
 // the signalling socket on TCP 3569. Captchas, sign-ins, uploads and feedback are printed on the console.

@@ -1,5 +1,5 @@
 // Stands in for the NemoSDK video SDK facade (not served): NemoSDKFactory, INemoSDK and INemoSDKCallbacks,
-// exactly the calls and callbacks 008_PELDAREL uses. NemoSDKImpl (NemoSDK.cs) carries them out on 005's INemoService.
+// exactly the calls and callbacks PELDAREL uses. NemoSDKImpl (NemoSDK.cs) carries them out on VellaLix's INemoService.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows;

@@ -1,5 +1,5 @@
 // Stands in for the NemoSDK video SDK facade (not served): a working replacement that carries each INemoSDK call out
-// on 005's INemoService and turns the service's callbacks into INemoSDKCallbacks calls on the dispatcher given to Startup.
+// on VellaLix's INemoService and turns the service's callbacks into INemoSDKCallbacks calls on the dispatcher given to Startup.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

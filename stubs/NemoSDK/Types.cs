@@ -1,4 +1,4 @@
-// Stands in for the data types and enums of the NemoSDK video SDK facade (not served): the members 008_PELDAREL uses,
+// Stands in for the data types and enums of the NemoSDK video SDK facade (not served): the members PELDAREL uses,
 // plus the few values the facade needs to report a failed login, a call still connecting and a shown video.
 using System.Collections.Generic;
 using System.Drawing;
@@ -84,7 +84,7 @@ namespace NemoSDK
         public Rectangle monitorRect;
     }
 
-    // Passed to callbacks 008 leaves empty; they carry nothing 008 reads.
+    // Passed to callbacks PELDAREL leaves empty; they carry nothing PELDAREL reads.
     public class SDKCallUrlInfo { }
     public class SDKAddCalleeSate { }
     public class SDKIncomingCallInfo { }

@@ -1,4 +1,4 @@
-// Stands in for the Stylet framework: PropertyChangedBase, Screen and the conductors, written from 001_LanleNex's callers.
+// Stands in for the Stylet framework: PropertyChangedBase, Screen and the conductors, written from LanleNex's callers.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

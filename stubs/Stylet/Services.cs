@@ -1,4 +1,4 @@
-// Stands in for the Stylet framework: view manager, window manager and event aggregator, written from 001_LanleNex's callers.
+// Stands in for the Stylet framework: view manager, window manager and event aggregator, written from LanleNex's callers.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stands in for the Stylet framework: the s:View.Model host and the s:Action markup extension, written from 001_LanleNex's needs.
+// Stands in for the Stylet framework: the s:View.Model host and the s:Action markup extension, written from LanleNex's needs.
 using System;
 using System.ComponentModel;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Stands in for the callback interfaces of WinXYSDK, the managed layer of the native media engine (not served).
-// They hold the callbacks the stand-in engine raises and those 005's event converters hand on to an observer.
+// They hold the callbacks the stand-in engine raises and those VellaLix's event converters hand on to an observer.
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 // Stands in for the data types of WinXYSDK, the managed layer of the native media engine (not served).
-// Only the members 005 (NemoServiceImpl, RestAPI, RestUris, AnnotationMgr, WhiteboardMgr) uses, plus the roster and layout
-// fields the stand-in engine fills in; types 005 only passes along are empty.
+// Only the members VellaLix (NemoServiceImpl, RestAPI, RestUris, AnnotationMgr, WhiteboardMgr) uses, plus the roster and layout
+// fields the stand-in engine fills in; types VellaLix only passes along are empty.
 using System;
 
 namespace WinXYSDK

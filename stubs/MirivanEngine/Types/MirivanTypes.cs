@@ -1,5 +1,5 @@
-// Stand-in for the Mirivan real-time engine's own data types that 010_MIRIVAN's classes refer to
-// (the user, a rectangle and the enums). Only the members 010 names; compiled into MirivanSdk.
+// Stand-in for the Mirivan real-time engine's own data types that MirivanSdk's classes refer to
+// (the user, a rectangle and the enums). Only the members MirivanSdk names; compiled into MirivanSdk.
 namespace MIRIVAN
 {
     public class MirivanUser

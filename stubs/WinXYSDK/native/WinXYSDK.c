@@ -1,5 +1,5 @@
 /* Stands in for the native media engine's WinXYSDK.dll (not served): only its export getSHA256Signature,
-   which 005's RestStringSign calls to sign the SDK's REST requests. The signature is the SHA-256 of the uri
+   which VellaLix's RestStringSign calls to sign the SDK's REST requests. The signature is the SHA-256 of the uri
    bytes followed by the data bytes, hashed by Windows' own CNG. */
 #include <windows.h>
 #include <bcrypt.h>
