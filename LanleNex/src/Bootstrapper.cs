@@ -93,13 +93,13 @@ namespace LanleNex
             {
                 string dir = AppConfiguration.MyAppDataDirectory + "Log\\" + DateTime.Now.ToString("yyyyMM");
                 XYServer = new PELDAREL.Server();
-                ((IServer)XYServer).Init(dir);
+                XYServer.Init(dir);
                 MirivanServer = new Mirivan.Server();
-                ((IServer)MirivanServer).Init(dir);
+                MirivanServer.Init(dir);
 
-                Device[] camera = ((IServer)XYServer).GetCameraDevices();
-                Device[] speaker = ((IServer)XYServer).GetSpeakerDevices();
-                Device[] microphone = ((IServer)XYServer).GetAudioDevices();
+                Device[] camera = XYServer.GetCameraDevices();
+                Device[] speaker = XYServer.GetSpeakerDevices();
+                Device[] microphone = XYServer.GetAudioDevices();
 
                 if (camera != null && camera.Length == 1)
                 {
@@ -177,8 +177,8 @@ namespace LanleNex
 
         public override void Dispose()
         {
-            ((IServer)XYServer)?.Dispose();
-            ((IServer)MirivanServer)?.Dispose();
+            XYServer?.Dispose();
+            MirivanServer?.Dispose();
             base.Dispose();
         }
 

@@ -1106,8 +1106,7 @@ namespace PELDAREL
             foreach (var item in items)
             {
                 _index++;
-                var _it = new Screen { Type = ScreenType.Screen, Title = item.monitorName, Index = _index, Regional = item.monitorRect, Thumbnail = GetScreenThumbnail(item.monitorRect.Width, item.monitorRect.Height, item.monitorRect.Left, item.monitorRect.Top) };
-                screens.Add(_it);
+                screens.Add(new Screen { Type = ScreenType.Screen, Title = item.monitorName, Index = _index, Regional = item.monitorRect, Thumbnail = GetScreenThumbnail(item.monitorRect.Width, item.monitorRect.Height, item.monitorRect.Left, item.monitorRect.Top) });
             }
 
             return screens;

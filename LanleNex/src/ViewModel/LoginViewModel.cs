@@ -52,7 +52,7 @@ namespace LanleNex.ViewModel
 
         public void Handle(LoginSuccess message)
         {
-            AvatarImage = new BitmapImage(new Uri(((WebApiServer.Model.SessionsBase)WebApiServer.LoginServer.Sessions).avatar));
+            AvatarImage = new BitmapImage(new Uri(WebApiServer.LoginServer.Sessions.avatar));
             RequestClose(true);
         }
 

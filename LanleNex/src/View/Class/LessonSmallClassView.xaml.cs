@@ -24,7 +24,7 @@ namespace LanleNex.View.Class
             InitializeComponent();
 
             //窗口移动位置事件
-            Window window = (ShellViewModel.Shell as Screen).View as Window;
+            Window window = ShellViewModel.Shell.View as Window;
             if (window != null)
             {
                 window.LocationChanged += Window_LocationChanged;

@@ -171,7 +171,7 @@ namespace LanleNex.ViewModel.Class
         public void ShowFullWindow()
         {
             FullWindow = new FullPantallaCamera(Lesson.name) { OnStageUser = null };
-            if (((Screen)ShellViewModel.Shell).View is Window win)
+            if (ShellViewModel.Shell.View is Window win)
             {
                 FullWindow.Owner = win;
             }

@@ -276,7 +276,7 @@ namespace LanleNex.ViewModel.Class
             FullWindow = new FullPantallaCamera(Lesson.name)
             {
                 OnStageUser = null,
-                Owner = ((Screen)ShellViewModel.Shell).View as Window,
+                Owner = ShellViewModel.Shell.View as Window,
             };
             FullWindow.Closed += FullWindow_Closed;
             FullWindow.Show();
@@ -1281,7 +1281,7 @@ namespace LanleNex.ViewModel.Class
             Lesson = null;
             Teacher = null;
             InitScoketEvent(false);
-            ((TCPInterSocket)LanleNexSocket.Socket).Dispose();
+            LanleNexSocket.Socket.Dispose();
             Cups = null;
             RoomInfo = null;
             DeviceUsers = null;
