@@ -95,7 +95,7 @@ namespace IStreamCommunication
 
             var number = bytes.Length / 3;
             var halfLength = number / 2;
-            var double01 = number * 2;
+            var uvOffset = number * 2;
             var tempArray = new byte[number];
             for (long i = 0; i < number; i++)
             {
@@ -104,7 +104,7 @@ namespace IStreamCommunication
 
             for (long j = 0; j < number; j++)
             {
-                bytes[double01 + j] = j % 2 == 0 ? tempArray[j / 2] : tempArray[j / 2 + halfLength];
+                bytes[uvOffset + j] = j % 2 == 0 ? tempArray[j / 2] : tempArray[j / 2 + halfLength];
             }
 
             return bytes;

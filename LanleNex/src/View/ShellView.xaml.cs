@@ -65,11 +65,11 @@ namespace LanleNex.View
                     if (_move)
                     {
                         var s = System.Windows.Forms.SystemInformation.VirtualScreen;
-                        var backup = new System.Windows.Point(0, 0);
-                        var backup2 = new System.Windows.Point(ActualWidth, ActualHeight);
-                        backup = PointToScreen(backup);
-                        backup2 = PointToScreen(backup2);
-                        r = new RECT((int)(_mouseDownPos.X - backup.X + s.Left), (int)(_mouseDownPos.Y - backup.Y + s.Top), (int)(s.Right - (backup2.X - _mouseDownPos.X)), (int)(s.Bottom - (backup2.Y - _mouseDownPos.Y)));
+                        var topLeft = new System.Windows.Point(0, 0);
+                        var bottomRight = new System.Windows.Point(ActualWidth, ActualHeight);
+                        topLeft = PointToScreen(topLeft);
+                        bottomRight = PointToScreen(bottomRight);
+                        r = new RECT((int)(_mouseDownPos.X - topLeft.X + s.Left), (int)(_mouseDownPos.Y - topLeft.Y + s.Top), (int)(s.Right - (bottomRight.X - _mouseDownPos.X)), (int)(s.Bottom - (bottomRight.Y - _mouseDownPos.Y)));
                         ClipCursor(ref r);
                     }
                     break;

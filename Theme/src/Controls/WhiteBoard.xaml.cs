@@ -110,11 +110,11 @@ namespace Theme.Controls
             // control.
             if (canvas.Children.Count <= 0)
                 return;
-            UIElement newCanvas = canvas.Children[canvas.Children.Count - 1];
-            canvas.Children.Remove(newCanvas);
-            newCanvas.MouseMove -= UIElement_MouseMove;
-            if (newCanvas is TextBox newTextBox)
-                newTextBox.LostFocus -= TextBox_LostFocus;
+            UIElement element = canvas.Children[canvas.Children.Count - 1];
+            canvas.Children.Remove(element);
+            element.MouseMove -= UIElement_MouseMove;
+            if (element is TextBox textBox)
+                textBox.LostFocus -= TextBox_LostFocus;
             ResetDeleteEnabled();
         }
 
@@ -125,12 +125,12 @@ namespace Theme.Controls
             // removed.
             if (Status == WhiteBoardStatus.Deleting && e.LeftButton == MouseButtonState.Pressed)
             {
-                if (sender is UIElement newCanvas && canvas.Children.Contains(newCanvas))
+                if (sender is UIElement element && canvas.Children.Contains(element))
                 {
-                    canvas.Children.Remove(newCanvas);
-                    newCanvas.MouseMove -= UIElement_MouseMove;
-                    if (newCanvas is TextBox newTextBox)
-                        newTextBox.LostFocus -= TextBox_LostFocus;
+                    canvas.Children.Remove(element);
+                    element.MouseMove -= UIElement_MouseMove;
+                    if (element is TextBox textBox)
+                        textBox.LostFocus -= TextBox_LostFocus;
 
                     ResetDeleteEnabled();
                 }
@@ -276,15 +276,15 @@ namespace Theme.Controls
 
         private void TextBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (sender is TextBox newTextBox)
+            if (sender is TextBox textBox)
             {
                 // Only an empty box still on the Canvas is removed, so a box already erased or
                 // undone is skipped.
-                if (string.IsNullOrEmpty(newTextBox.Text) && canvas.Children.Contains((newTextBox)))
+                if (string.IsNullOrEmpty(textBox.Text) && canvas.Children.Contains((textBox)))
                 {
-                    canvas.Children.Remove(newTextBox);
-                    newTextBox.LostFocus -= TextBox_LostFocus;
-                    newTextBox.MouseMove -= UIElement_MouseMove;
+                    canvas.Children.Remove(textBox);
+                    textBox.LostFocus -= TextBox_LostFocus;
+                    textBox.MouseMove -= UIElement_MouseMove;
                     ResetDeleteEnabled();
                 }
             }

@@ -418,9 +418,9 @@ namespace LanleNex.ViewModel.Class
                 {
                     if (users.Count > 0)
                     {
-                        var newThree = users[0];
-                        UserFour = DeviceUsers[newThree.Id];
-                        UserFour.IMUser = newThree;
+                        var newFour = users[0];
+                        UserFour = DeviceUsers[newFour.Id];
+                        UserFour.IMUser = newFour;
                         changed = true;
 
                         users.RemoveAt(0);
@@ -809,7 +809,7 @@ namespace LanleNex.ViewModel.Class
 
         public void FullPantallaTeacherCamera()
         {
-            FullWindow = new FullPantallaCamera(Lesson.name) { OnStageUser = OnStageUser, Owner = ((Screen)ShellViewModel.Shell).View as Window };
+            FullWindow = new FullPantallaCamera(Lesson.name) { OnStageUser = OnStageUser, Owner = ShellViewModel.Shell.View as Window };
             FullWindow.Closed += FullWindow_Closed;
             FullWindow.Show();
 
