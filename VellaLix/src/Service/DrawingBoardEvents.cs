@@ -155,37 +155,37 @@ namespace VellaLix.Service
         public void onAnnotationServerConnChanged(WSConnectionStatus status)
         {
             DrawingBoardServerConnChanged(status);
-            ((IAnnotationMgrCallbacks)observer).onAnnotationServerConnChanged(status);
+            observer.onAnnotationServerConnChanged(status);
         }
 
         public void onAnnotationOpened(int width, int height)
         {
             DrawingBoardOpened(width, height);
-            ((IAnnotationMgrCallbacks)observer).onAnnotationOpened(width, height);
+            observer.onAnnotationOpened(width, height);
         }
 
         public void onAnnotationClosed()
         {
             DrawingBoardClosed();
-            ((IAnnotationMgrCallbacks)observer).onAnnotationClosed();
+            observer.onAnnotationClosed();
         }
 
         public void onAnnotationLineDrawed(DrawLineResponseData data)
         {
             DrawingBoardLineDrawed(data);
-            ((IAnnotationMgrCallbacks)observer).onAnnotationLineDrawed(data);
+            observer.onAnnotationLineDrawed(data);
         }
 
         public void onAnnotationAllLinesCleared()
         {
             DrawingBoardAllLinesCleared();
-            ((IAnnotationMgrCallbacks)observer).onAnnotationAllLinesCleared();
+            observer.onAnnotationAllLinesCleared();
         }
 
         public void onAnnotationNotifyLineRecved(NotifyRecvedCommandMetaData data)
         {
             DrawingBoardLineRecved(data);
-            ((IAnnotationMgrCallbacks)observer).onAnnotationNotifyLineRecved(data);
+            observer.onAnnotationNotifyLineRecved(data);
         }
     }
 
@@ -201,37 +201,37 @@ namespace VellaLix.Service
         public void onWhiteboardServerConnChanged(WSConnectionStatus status)
         {
             DrawingBoardServerConnChanged(status);
-            ((IWhiteboardMgrCallbacks)observer).onWhiteboardServerConnChanged(status);
+            observer.onWhiteboardServerConnChanged(status);
         }
 
         public void onWhiteboardOpened(int width, int height)
         {
             DrawingBoardOpened(width, height);
-            ((IWhiteboardMgrCallbacks)observer).onWhiteboardOpened(width, height);
+            observer.onWhiteboardOpened(width, height);
         }
 
         public void onWhiteboardClosed()
         {
             DrawingBoardClosed();
-            ((IWhiteboardMgrCallbacks)observer).onWhiteboardClosed();
+            observer.onWhiteboardClosed();
         }
 
         public void onWhiteboardLineDrawed(DrawLineResponseData data)
         {
             DrawingBoardLineDrawed(data);
-            ((IWhiteboardMgrCallbacks)observer).onWhiteboardLineDrawed(data);
+            observer.onWhiteboardLineDrawed(data);
         }
 
         public void onWhiteboardAllLinesCleared()
         {
             DrawingBoardAllLinesCleared();
-            ((IWhiteboardMgrCallbacks)observer).onWhiteboardAllLinesCleared();
+            observer.onWhiteboardAllLinesCleared();
         }
 
         public void onWhiteboardNotifyRecved(NotifyRecvedCommandMetaData data)
         {
             DrawingBoardLineRecved(data);
-            ((IWhiteboardMgrCallbacks)observer).onWhiteboardNotifyRecved(data);
+            observer.onWhiteboardNotifyRecved(data);
         }
     }
 }

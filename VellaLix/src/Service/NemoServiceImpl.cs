@@ -743,7 +743,7 @@ namespace VellaLix.Service
                 {
                     if (dev.symbolicLink == chooseDevParams.symbolicLink)
                     {
-                        if (mWinDeviceType != 0)
+                        if (mWinDeviceType != WinDeviceType.BRUCE)
                         {
                             List<AudioDeviceSourceManaged> sourcesList = new List<AudioDeviceSourceManaged>();
                             AudioDeviceSourceManaged sourceInfo = new AudioDeviceSourceManaged();
@@ -1336,7 +1336,7 @@ namespace VellaLix.Service
 
             if(deviceConfigs.config.audio_spkpos != String.Empty) SetAudioSpeakerPosition(deviceConfigs.config.audio_spkpos);
 
-            if (mWinDeviceType != 0)
+            if (mWinDeviceType != WinDeviceType.BRUCE)
             {
                 enableBestMicSelect(deviceConfigs.config.audio_bestmicselect);
             }
@@ -1408,7 +1408,7 @@ namespace VellaLix.Service
         {
             mCallIndex = mXYSDK.generateCallIndex();
             info.call_index = mCallIndex;
-            info.local_type = mWinDeviceType == 0 ? "BRUCE" : "DESK";
+            info.local_type = mWinDeviceType == WinDeviceType.BRUCE ? "BRUCE" : "DESK";
             string msg = JsonUtil.toJson(info);
             mLogger.Debug("startCall: " + msg);
             mXYSDK.startCall(msg);
@@ -1502,7 +1502,7 @@ namespace VellaLix.Service
         {
 			if (mode == DualStreamModeManaged.DS_SEND_MODE &&
 				type == DualStreamTypeManaged.DS_TYPE_ANNOTATION &&
-				mWinDeviceType != 0)
+				mWinDeviceType != WinDeviceType.BRUCE)
 			{
 				mNativeMedia.SetLoopbackCaptureAsContent(true);
 			}
@@ -3733,9 +3733,9 @@ namespace VellaLix.Service
 
         public MediaFileInfoManaged getMediaFileType(string fileName)
         {
-            MediaFileInfoManaged medinaFileInfo = new MediaFileInfoManaged();
-            mXYSDK.getMediaFileType(fileName, medinaFileInfo);
-            return medinaFileInfo;
+            MediaFileInfoManaged mediaFileInfo = new MediaFileInfoManaged();
+            mXYSDK.getMediaFileType(fileName, mediaFileInfo);
+            return mediaFileInfo;
         }
 
         public void setWebProxy(string host, int port, int recvBufferSize = 1024)

@@ -482,7 +482,7 @@ namespace VellaLix.Module.RestAPI
     {
         public string name = string.Empty;
         public string ip = string.Empty;
-        public ushort port = (ushort)0;
+        public ushort port = 0;
 
     }
 

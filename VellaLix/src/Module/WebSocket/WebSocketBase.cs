@@ -244,7 +244,7 @@ namespace VellaLix.Module.WebSocket
 
             pingTimer = new System.Timers.Timer { Interval = kInterval, AutoReset = true, Enabled=true };
             
-            pingTimer.Elapsed += new System.Timers.ElapsedEventHandler(fy);
+            pingTimer.Elapsed += new System.Timers.ElapsedEventHandler(onPingTimerElapsed);
         }
 
         private void StartAutoPing()
@@ -496,8 +496,7 @@ namespace VellaLix.Module.WebSocket
         {
             if (EventArgs.Empty != args && args != null)
             {
-                var finalArgs = args as OpenEventArgs;
-                string localIP = finalArgs.LocalIP;
+                string localIP = args.LocalIP;
                 logger.Info("websocket connected with ip " + localIP);
 
                 StartAutoPing();// start auto ping after init
@@ -649,7 +648,7 @@ namespace VellaLix.Module.WebSocket
             scheduleReconnection(true);
         }
 
-        private void fy(object s, System.Timers.ElapsedEventArgs e)//定时器 触发的事件  发送ping
+        private void onPingTimerElapsed(object s, System.Timers.ElapsedEventArgs e)//定时器 触发的事件  发送ping
         {
             logger.Info("send ping");
             webSocket?.Ping();

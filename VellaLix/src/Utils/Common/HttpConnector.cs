@@ -52,9 +52,8 @@ namespace VellaLix.Utils.Common
                     else if (error == System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors)
                     {
                         log.Error("Fail to auth server,SslPolicyError:" + error);
-                        X509Chain c = chain as X509Chain;
                         log.Error("ChainElement list:");
-                        foreach (X509ChainElement item in c.ChainElements)
+                        foreach (X509ChainElement item in chain.ChainElements)
                         {
                             log.Error("Subject:" + item.Certificate.Subject +
                                         ",Issuer" + item.Certificate.Issuer +
@@ -63,7 +62,7 @@ namespace VellaLix.Utils.Common
                                         ",Thumbprint:" + item.Certificate.Thumbprint);
                         }
                         log.Error("ChainStatus list:");
-                        foreach (X509ChainStatus item in c.ChainStatus)
+                        foreach (X509ChainStatus item in chain.ChainStatus)
                         {
                             log.Error("Status:" + item.Status + ",Info:" + item.StatusInformation + ".");
                         }
@@ -174,8 +173,7 @@ namespace VellaLix.Utils.Common
         private static string generateSign(string pathAndQuery, byte[] data, string key)
         {
             byte[] sigData = RestStringSign.sign(pathAndQuery, data, key);
-            string str = Convert.ToBase64String(sigData);
-            return str;
+            return Convert.ToBase64String(sigData);
         }
 
         public static void postRunAction(Action cmd)

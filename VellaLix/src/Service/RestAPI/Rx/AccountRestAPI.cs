@@ -29,10 +29,10 @@ namespace VellaLix.Service.RestAPI.Rx
             Log.Info("<--restModifyConferenceConfig--> ");
 
             Uri url = uris.getOnlyScheduledCallUrl(meetingNumber);
-            HttpRequest httpPut = new HttpPost(url);
+            HttpRequest httpPost = new HttpPost(url);
             ConferenceConfigData data = new ConferenceConfigData(flag);
-            httpPut.setData(data.toJson());
-            return GetObjectResultObservable<object>(httpPut);
+            httpPost.setData(data.toJson());
+            return GetObjectResultObservable<object>(httpPost);
         }
 
         /// <summary>
