@@ -103,7 +103,7 @@ namespace LanleNex.ViewModel.Login
         }
         public void GoUpdate()
         {
-            if (((ShellViewModel.Shell as Screen)?.View as Window) is Window window)
+            if (ShellViewModel.Shell?.View is Window window)
                 window.Hide();
             Updating.UpdateProjects = UpdateProjects;
             Updating.Update();
@@ -112,7 +112,7 @@ namespace LanleNex.ViewModel.Login
             {//更新完成，关闭软件
                 System.Windows.Application.Current.Shutdown();
             }
-            else if (((ShellViewModel.Shell as Screen)?.View as Window) is Window hiddenWindow)
+            else if (ShellViewModel.Shell?.View is Window hiddenWindow)
                 hiddenWindow.Show();
         }
         public void GoChangePassword()
