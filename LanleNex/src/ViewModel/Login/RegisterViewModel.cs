@@ -457,13 +457,13 @@ namespace LanleNex.ViewModel.Login
             // cleared after either outcome.
             IsInserting = true;
             // The account uses the same area-code, hyphen, number form as the code request, and
-            // the region id comes from the selected region.
+            // the region id comes from the selected region (0 when an e-mail sign-up has none).
             UsersRequest token = new UsersRequest
             {
                 account = RegisterWay ? SelectedRegion.area_code + "-" + PhoneNumber : EmailAddress,
                 password = tempPassword,
                 organization_id = 1277810927843938305,
-                region_id = SelectedRegion.id
+                region_id = SelectedRegion?.id ?? 0
             };
             var response = await Server.NewStudent(token);
             if (response != null && response.code == 1)
