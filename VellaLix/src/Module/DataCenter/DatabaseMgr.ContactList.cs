@@ -345,9 +345,9 @@ namespace VellaLix.Module.DataCenter
         /// Removes the newest page counter of each kind: the last id pushed onto each added-list is
         /// popped, and its entry is removed from the matching page map. The next
         /// GetContactMainListDataEx call for that id finds no counter and starts it again from page
-        /// 0 with fresh previous markers. Because an id is pushed again each time it fills a page,
-        /// the map entry goes on the first pop, and later pops of the same id only shorten the
-        /// list. The previous-page maps are left unchanged.
+        /// 0 with fresh previous markers. An id is pushed again each time it fills a page, so every
+        /// copy of it leaves the list together with its map entry, and the next call reaches the
+        /// department before it in all three lists. The previous-page maps are left unchanged.
         /// </summary>
         public void ClearCurContactPageResource()
         {
@@ -358,7 +358,7 @@ namespace VellaLix.Module.DataCenter
                 {
                     mDepPageIndexMap.Remove(key);
                 }
-                mDepAddedList.RemoveAt(mDepAddedList.Count - 1);
+                mDepAddedList.RemoveAll(k => k == key);
             }
 
             if (mSoftEndAddedList.Count > 0)
@@ -368,7 +368,7 @@ namespace VellaLix.Module.DataCenter
                 {
                     mSoftEndPageIndexMap.Remove(key);
                 }
-                mSoftEndAddedList.RemoveAt(mSoftEndAddedList.Count - 1);
+                mSoftEndAddedList.RemoveAll(k => k == key);
             }
 
             if (mHardEndAddedList.Count > 0)
@@ -378,7 +378,7 @@ namespace VellaLix.Module.DataCenter
                 {
                     mHardEndPageIndexMap.Remove(key);
                 }
-                mHardEndAddedList.RemoveAt(mHardEndAddedList.Count - 1);
+                mHardEndAddedList.RemoveAll(k => k == key);
             }
         }
 
