@@ -308,7 +308,7 @@ namespace VellaLix.Module.RestAPI
 
         public Uri getUnbind(long deviceId, string deviceSn)
         {
-            string path = string.Format(mPathPrefix + "nemo/{0}/unbindItself", userid);
+            string path = string.Format(mPathPrefix + "nemo/{0}/unbindItself", deviceId);
             string query = string.Format("deviceSn={0}&&securityKey={1}", deviceSn, mSecureKey);
             return httpUri(mServer, path, query);
         }
