@@ -178,8 +178,7 @@ namespace VellaLix.Service.RestAPI.Rx
         public IObservable<RxHttpResult> GetNoDataResultObservable(HttpRequest request)
         {
             var takeUntilLogout = LogoutSubject.AsObservable();
-            var result = GetNoDataResult(request);
-            return Observable.Return(result).TakeUntil(takeUntilLogout);
+            return Observable.Defer(() => Observable.Return(GetNoDataResult(request))).TakeUntil(takeUntilLogout);
         }
 
         public static RestAPIResults GetRestResponseStatusCode(HttpResponse httpResponse)
